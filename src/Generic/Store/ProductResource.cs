@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Generic.Store
+{
+    public class ProductResource : MonoBehaviour
+    {
+        public string Identifer = string.Empty;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GuideSprite : MonoBehaviour {
+    public Button HelpButton;
+    public Button CloseButton;
+}
