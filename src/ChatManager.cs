@@ -126,7 +126,7 @@ public class ChatManager : MonoBehaviour
         }
         else
         {
-            Debug.LogError("Show Chat Error! Sender is Null: " + sender);
+            UnityEngine.Debug.LogError("Show Chat Error! Sender is Null: " + sender);
         }
     }
 

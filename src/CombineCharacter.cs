@@ -77,12 +77,12 @@ public class CombineCharacter : GameBase.Avatar.AvatarBase {
     {
         return base.updateAvatar(avatarType, !getPlayerIsRobot(avatarType));
     }
-    public void createAvatar(GameBase.TSex gender, GameBase.TAvatarType avatarType, int seatFlag)
+    public void createAvatar(GameBase.TSex gender, GameBase.TAvatarType avatarType, int seatFlag = 0)
     {
         m_SeatFlag = seatFlag;
         base.createAvatar(gender, avatarType, !getPlayerIsRobot(avatarType));
     }
-    public void createRandomAvatar(GameBase.TSex gender, int seatFlag)
+    public void createRandomAvatar(GameBase.TSex gender, int seatFlag = 0)
     {
         m_SeatFlag = seatFlag;
         base.createRandomAvatar(gender, true);

@@ -14,7 +14,7 @@ public class Configs
 
     private const string csGenericSection             = "Generic";
 
-    private static TSingleGameCfgs g_SingleCfgs = null;
+    private static TSingleGameCfgs g_SingleCfgs;
 
     private static bool g_IsReadSingleGameCfgs = false;
 
@@ -33,6 +33,7 @@ public class Configs
 
     public static bool g_IsClearKeyChain = false;
     public static bool g_IsTestCards = false;
+    public static string g_EntranceHost = "login.example"; // 入口（登录）服务器地址，[Generic] EntranceHost
 
     public static string csAgreementFileName = "registration-agreement.txt";
 
@@ -74,6 +75,8 @@ public class Configs
 
             val = configFile.readValue(csGenericSection, "TestCard", SysImport.boolToStr(g_IsTestCards));
             g_IsTestCards = SysImport.strToBool(val);
+
+            g_EntranceHost = configFile.readValue(csGenericSection, "EntranceHost", g_EntranceHost);
         }
     }
 

@@ -261,7 +261,7 @@ public class Controller : MonoBehaviour, Chest.IMainGameInfo, ICreateAvatarListe
 
     void LoginHall(GameHallScene hallScene, EntranceCommDataBase entranceData)
     {
-        if (string.IsNullOrEmpty(entranceData.m_HostName))
+        if (string.IsNullOrEmpty(entranceData.m_SelectedServer.m_HostName))
         {
             TextLog.writeLine(TLogType.ltLog, "back to login page..");
             UnityEngine.Application.LoadLevel(csServerSceneName);

@@ -4,7 +4,7 @@ using UnityEngine;
 public class DialectManager
 {
 	private const string root = "Sound";
-	private readonly string[] sexCfg = { "Woman", "Man" };
+	private readonly string[] sexCfg = { "Woman", "Man", "Woman" };
 
 	private readonly string[] cardCfg =  { "Small", "Big" };
 

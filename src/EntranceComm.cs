@@ -47,7 +47,7 @@ public class EntranceComm : EntranceCommBase
         chr.m_Grade.curExp = ulong.Parse(strList[9]);
         chr.m_Grade.upgradeExp = ulong.Parse(strList[10]);
         chr.m_Grade.grade = int.Parse(strList[11]);
-        if (strList.Count > 13)
+        if (strList.Count > 14)
         {
             chr.m_Region.regionID = strList[13];
             chr.m_Region.regionName = strList[14];

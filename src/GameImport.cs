@@ -4,7 +4,7 @@ using ChinesePokerAI;
 using GameBase;
 using UnityEngine;
 
-public class GameImport
+public static class GameImport
 {
     public static readonly string csCardsSeparator = ";";
 
@@ -19,7 +19,7 @@ public class GameImport
 
     // 解析字符串列表strList从start开始到结尾是否为一个牌列表数组
     // 若是则返回这个牌列表数组，否则返回空列表数组
-    public static TCardNo[] stringListToCardNoArray(List<string> strList, int startIdx)
+    public static TCardNo[] stringListToCardNoArray(this List<string> strList, int startIdx)
     {
         int count = strList.Count - startIdx;
 
@@ -49,7 +49,7 @@ public class GameImport
     }
 
     //得到一个CardNo[]，用“;”分割
-    public static TCardNo[] stringToCardNoArray(string str)
+    public static TCardNo[] stringToCardNoArray(this string str)
     {
         if (str != null && str != string.Empty && str != "0")
         {
@@ -183,7 +183,7 @@ public class GameImport
     /// <summary>
     /// 反向的函数
     /// </summary>
-    public static int getMapSeatIdx(int selfSeatIdx, TSeatType st)
+    public static int getMapSeatIdx(this int selfSeatIdx, TSeatType st)
     {
         for (int i = 0; i < TOnlineGameInfos.instance().minPlayerCount; ++i)
         {

@@ -327,6 +327,7 @@ public class GameRoomScene : MonoBehaviour, IRoomSceneBase, IRoomScene
     public void clearOtherPlayersInRoom()
     {
         m_RoomPlayerInfoMgr.PlayerOut(TSeatType.stLeft);
+        m_RoomPlayerInfoMgr.PlayerOut(TSeatType.stTop);
         m_RoomPlayerInfoMgr.PlayerOut(TSeatType.stRight);
     }
 

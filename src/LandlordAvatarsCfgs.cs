@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GameBase;
 using GameBase.Avatar;
 using UnityEngine;
-using GameImport = GameBase.EngineImport.UnityImport;
 
 public class TPlayingAnimationParams : TAvatarAnimationParamsBase
 {
@@ -176,6 +175,12 @@ public class LandlordAvatarsCfgs
     public const string Ant_DiscardWonSecond = "discardWon";
     public const string Ant_DiscardWonFirst = "discardFirst";
     public const string Ant_DiscardLose = "discardLose";
+
+    // AvatarAnimations的下标
+    public enum TAVATARANIMATION
+    {
+        IDLE = 0,
+    }
 
     public static readonly string[] AvatarAnimations =
                 {

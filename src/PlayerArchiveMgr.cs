@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using GameBase;
 using GameBase.Avatar;
-using GameImport = GameBase.EngineImport.UnityImport;
+using UnityImport = GameBase.EngineImport.UnityImport;
 using System.Reflection;
 
 [Obfuscation(Exclude = true, Feature = "all", ApplyToMembers = true)]
@@ -281,7 +281,7 @@ public class PlayerArchiveMgr
     private void read()
     {
         string content = String.Empty;
-        string fileName = GameImport.getValidFileName(csArchivesFileName);
+        string fileName = UnityImport.getValidFileName(csArchivesFileName);
         if (System.IO.File.Exists(fileName))
         {
             string errCause = string.Empty;
@@ -330,7 +330,7 @@ public class PlayerArchiveMgr
         }
         LitJson.JsonMapper.ToJson(pls, jsonWr);
 
-        string fileName = GameImport.getValidFileName(csArchivesFileName);
+        string fileName = UnityImport.getValidFileName(csArchivesFileName);
         string errCause;
         if (m_IsCryptoTextFile)
         {

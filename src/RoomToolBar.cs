@@ -4,9 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using GameBase;
 
-#region enum TToolBarEvetTpye
-public enum TToolBarEvetTpye { tbetGuide, tbetHelp, tbetReturn, tbetSoundTurnOn, tbetSoundTurnOff };
-#endregion
 
 #region class TToolBarClickEvent
 [System.Serializable]

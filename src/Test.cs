@@ -81,8 +81,8 @@ public class Test : MonoBehaviour
             RoomPlayerManager rpm = GetComponent<RoomPlayerManager>();
             // Random card in 1..20, used for the kan; the dealt card is eatCardno instead.
             ScripCardType.TScripCardNo card = (ScripCardType.TScripCardNo)(1 + UnityEngine.Random.Range(0, 20));
-            machine.DealCard(rpm[Seat].GetCardRoot, eatCardno);
-            rpm.KanCard(Seat, card);
+            machine.DealCard(rpm[Seat].GetCardRoot, eatCardno, null, true);
+            rpm.KanCard(Seat, card, true, null);
         }
         if (Input.GetKeyDown(KeyCode.O))
         {
@@ -123,7 +123,7 @@ public class Test : MonoBehaviour
             winPaiXing.SinglePaiXing[1] = paixing;
             game.WinPaiXing = winPaiXing;
             // Data seat indices 0..3 map to bottom, left, top and right.
-            rpm.ShoWinnerPaiXing(new GameBase.TSeatType[] { GameBase.TSeatType.stBottom, GameBase.TSeatType.stLeft, GameBase.TSeatType.stTop, GameBase.TSeatType.stRight }, game, true);
+            rpm.ShoWinnerPaiXing(new GameBase.TSeatType[] { GameBase.TSeatType.stBottom, GameBase.TSeatType.stLeft, GameBase.TSeatType.stTop, GameBase.TSeatType.stRight }, game, true, null);
             // Cleared so the next W press needs new entries.
             eatCardList.Clear();
         }

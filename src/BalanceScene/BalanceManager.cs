@@ -115,7 +115,6 @@ namespace BalanceScene
                 // Losers' money is shown at once without animation, while the winner's waits for
                 // the coroutine.
                 playerBalanceInfos[index].UpdatePlayerMoney(BalanceRuleHelper.PlayerChangeMoney(seatIndex, tableHuXi) - tax, false);
-                chrs[seatIndex].updateMoney(BalanceRuleHelper.PlayerChangeMoney(seatIndex, tableHuXi) - tax);
                 if (BalanceRuleHelper.IsDianPao(seatIndex, tableHuXi.FromSeatIndex))
                 {
                     ShowLoserSign(index);
@@ -127,7 +126,6 @@ namespace BalanceScene
             ShowWinnerSign(winHuaYang, BalanceRuleHelper.IsMoHu(tableHuXi.FromSeatIndex.Length));
 
             StartCoroutine(PlayBalanceAnimation(BalanceRuleHelper.PlayerChangeMoney(tableHuXi.ToSeatIndex, tableHuXi) - tax));
-            chrs[tableHuXi.ToSeatIndex].updateMoney(BalanceRuleHelper.PlayerChangeMoney(tableHuXi.ToSeatIndex,tableHuXi) - tax);
         }
 
         private IEnumerator PlayBalanceAnimation(int winnerChangeMoney)

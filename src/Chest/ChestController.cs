@@ -47,8 +47,10 @@ namespace Chest
             if (!TChestData.Instance.IsSupport)
                 return;
 
-            // Open-task replies are not stored; the scene reads progress from the task info it
+            // The opened task goes on to processing; the scene reads progress from the task info it
             // already holds.
+            if (SysImport.strIsEqualIgnoreCase(TChestData.Instance.TaskInfo.Id, data.Id))
+                TChestData.Instance.TaskInfo.TaskState = TTaskState.tsProcessing;
             if (null != m_SceneDelegate)
                 m_SceneDelegate.didReceivedOpenTask(data);
         }
@@ -127,6 +129,7 @@ namespace Chest
         {
             if (null != m_Comm)
             {
+                m_Comm.RemoveAllMsgProcs();
                 m_Comm.Close();
                 m_Comm = null;
             }

@@ -32,8 +32,8 @@ namespace ChinesePokerAI
 			, TSSZUCardNo.ucY, TSSZUCardNo.ucZ };
 
 		public static readonly char[] ucardNoToChar = {
-			'*', '3', '4', '5', '6', '7', '8'
-			, '9', 'T', 'J', 'Q', 'K', 'A', '2'
+			'*', '2', '3', '4', '5', '6', '7'
+			, '8', '9', 'T', 'J', 'Q', 'K', 'A'
 			, 'Y', 'Z'};
 
 
@@ -793,7 +793,7 @@ namespace ChinesePokerAI
 		{
 			bool result = false;
 
-			int start = (int)lastMaxMainUCard + 1; 
+			int start = (int)TSSZUCardNo.uc3; // 2不能连成顺子
 			int playCount = -1;
 			if (lastMaxMainUCard > 0) 
 			{
@@ -865,9 +865,9 @@ namespace ChinesePokerAI
 		{
 			bool result = false;
 			int start = (int)lastMaxMainUCard + 1; 
-			if (lastMaxMainUCard > 0 && minStraightLength > 1) 
+			if (minStraightLength > 1) 
 			{
-				start = (int)lastMaxMainUCard - minStraightLength + 1 + 1;
+				start = (lastMaxMainUCard > 0) ? (int)lastMaxMainUCard - lastPlayCardsCount / (minRepeatCount + ofCount * ofMinRepeatCount) + 1 + 1 : (int)TSSZUCardNo.uc3;
 			}
 			int finished = minStraightLength > 1 ? 13 : 15;
 
@@ -921,6 +921,10 @@ namespace ChinesePokerAI
 								{
 									continue;
 								}
+								bool isRepeated = false; // 同点数的带牌只按靠前的取，去掉重复的出法
+								for (int r = 0; r < ofAllCount && !isRepeated; r++)
+									isRepeated = idxs[r] > 0 && ucardsList[idxs[r]] == ucardsList[idxs[r] - 1] && (r == 0 || idxs[r - 1] != idxs[r] - 1);
+								if (isRepeated) continue;
 
 								if (resultList != null) {
 									TUCardsInfo newUCardsInfo = new TUCardsInfo();
@@ -948,7 +952,8 @@ namespace ChinesePokerAI
 									resultList.Add(newUCardsInfo);
 									result = true;
 								} else {
-									return true;
+									result = true; // 先恢复counts再返回
+									break;
 								}
 							}
 						}

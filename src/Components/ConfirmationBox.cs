@@ -2,7 +2,7 @@
  * Shows a one-shot dialog. Each ShowMessage call instantiates a new box from the "ConfirmationBox"
  * prefab, sets its buttons and text, and attaches the caller's handler. Any button click invokes
  * CompletionEvents with a flag and the stored callback object, then the box destroys itself. The
- * Close and Cancel buttons pass true and the OK button passes false. Boxes share no state, so
+ * Close and Cancel buttons pass false and the OK button passes true. Boxes share no state, so
  * several can be open at once.
  */
 using System;
@@ -43,12 +43,12 @@ namespace Components
 
         public void OnButtonCloseClicked()
         {
-            processClosing(true);
+            processClosing(false);
         }
 
         public void OnButtonOkClicked()
         {
-            processClosing(false);
+            processClosing(true);
         }
 
         /// <summary>

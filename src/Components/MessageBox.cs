@@ -173,7 +173,7 @@ namespace Components
         /// Nothing tracks earlier boxes, so several can exist at once; a null action adds no
         /// listener.
         /// </summary>
-        public static void ShowMessage(string text, UnityAction<MessageBox, object> action, object callback)
+        public static void ShowMessage(string text, UnityAction<MessageBox, object> action, object callback = null)
         {
             GameObject prefab = Resources.Load<GameObject>(csPrefabName);
             GameObject obj = (GameObject)GameObject.Instantiate(prefab);

@@ -95,7 +95,7 @@ namespace Components {
         private void loadReviewInfos() {
             string strText = string.Empty;
 
-            string fileName = EngineImport.UnityImport.getValidFileName(csArchivesFileName);
+            string fileName = GameBase.EngineImport.UnityImport.getValidFileName(csArchivesFileName);
             string errMsg = string.Empty;
             if (CryptoBase64TextFile.readFile(fileName, Configs.gameKey, out strText, out errMsg) == false) {
                 TextLog.writeLine(TLogType.ltError, errMsg);
@@ -113,7 +113,7 @@ namespace Components {
 
         private void saveReviewInfos() {
             string jsStr = LitJson.JsonMapper.ToJson(m_ReviewItemsMap);
-            string fileName = EngineImport.UnityImport.getValidFileName(csArchivesFileName);
+            string fileName = GameBase.EngineImport.UnityImport.getValidFileName(csArchivesFileName);
             string outErrMsg;
             if (CryptoBase64TextFile.writeFile(fileName, Configs.gameKey, jsStr, false, out outErrMsg) == false) {
                 TextLog.writeLine(TLogType.ltError, outErrMsg);

@@ -18,7 +18,7 @@ namespace GameBase {
 
     public void signIn(TLoginInfo loginInfo) {
       if (m_EntranceCommBase != null) {
-        m_EntranceCommBase.signIn("login.example", TOnlineGameInfos.instance().port, loginInfo);
+        m_EntranceCommBase.signIn(Configs.g_EntranceHost, TOnlineGameInfos.instance().port, loginInfo);
       }
     }
 

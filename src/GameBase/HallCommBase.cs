@@ -83,6 +83,7 @@ namespace GameBase
                 if (user == null)
                 {
                     user = m_CommDataBase.createUser();
+                    user.m_Name = strList[i];
                     m_CommDataBase.m_UserList.add(user);
                 }
             }
@@ -114,6 +115,7 @@ namespace GameBase
         protected void didReceiveUserLeave(List<string> strList, long receivedTimeTicks)
         {
             bool isSelf = SysImport.strIsEqualIgnoreCase(strList[1], m_CommDataBase.getSelfName());
+            IHallCommBaseDelegate delegateBase = m_DelegateBase; // closeComm 会清掉 m_DelegateBase
             if (isSelf)
             {
                 closeComm();
@@ -122,9 +124,9 @@ namespace GameBase
             {
                 m_CommDataBase.m_UserList.deleteUserByName(strList[1]);
             }
-            if (m_DelegateBase != null)
+            if (delegateBase != null)
             {
-                m_DelegateBase.didReceiveExitHall(isSelf, strList[1]);
+                delegateBase.didReceiveExitHall(isSelf, strList[1]);
             }
         }
 

@@ -27,7 +27,7 @@ namespace GameBase
             chr.m_Grade.curExp = UInt64.Parse(strList[9]);
             chr.m_Grade.upgradeExp = UInt64.Parse(strList[10]);
             chr.m_Grade.grade = int.Parse(strList[11]);
-            if(strList.Count > 13)
+            if(strList.Count > 14)
             {
                 chr.m_Region.regionID = strList[13];
                 chr.m_Region.regionName = strList[14];
@@ -54,7 +54,7 @@ namespace GameBase
 
         protected void didReceiveNotEnoughMoney(List<string> strList, long receivedTimeTicks)
         {
-            processErr(GameBaseFuncs.strListToString(strList, 1));
+            processErr(GameBaseFuncs.strListToString(strList, 1, string.Empty));
         }
 
         protected override void registerMsgProcs()

@@ -619,7 +619,7 @@ namespace GameBase
 
         protected void didReceiveTestDelayState(TestNetDelay.TDelayState ds)
         {
-            if (ds == TestNetDelay.TDelayState.DS_NEED_TO_TEST)
+            if (ds == TestNetDelay.TDelayState.dsWarning)
             {
                 List<string> strList = HallClientMsgFormat.formatTestDelay();
                 sendData(strList);

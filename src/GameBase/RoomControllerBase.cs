@@ -136,7 +136,7 @@ namespace GameBase
 
         public void didReceivePlayerExitRoom(int seatIdx, bool isSelfExit)
         {
-            if (seatIdx <= TOnlineGameInfos.instance().minPlayerCount)
+            if (seatIdx < TOnlineGameInfos.instance().minPlayerCount)
             {
                 if (m_RoomSceneBase != null)
                 {

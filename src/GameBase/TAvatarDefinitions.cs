@@ -145,7 +145,7 @@ namespace GameBase
                     {
                         if(xExist == false)
                         {
-                            return true;
+                            continue;
                         }
                         var xItem = x.m_ItemsMap[category];
                         var yItem = y.m_ItemsMap[category];

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using GameBase;
-using GameBase.DispatchMessage;
+using TChannel = GameBase.DispatchMessage.TChannel;
 using UnityEngine.UI;
 using Framework.Core;
 using GameModel;
@@ -38,7 +38,7 @@ namespace GameModel {
             m_InstanceScene = this;
         }
 
-        void OnDestory() {
+        void OnDestroy() {
             m_InstanceScene = null;
         }
 
@@ -95,7 +95,7 @@ namespace GameModel {
                     Chest.ChestScene.InstanceScene.ResetMouseEnable(true);
                     Debug.Log("didReceivedBalance");
                     TShareData.Instance.ClearPlayerNameMap();
-                    Controller.Instance.LoadBalanceSecen();
+                    Controller.Instance.OnePlayerBalanceFinish();
                 })
                 );
         }

@@ -19,11 +19,11 @@ namespace GameModel
             }
         }
         
-        public TWinCard WindCard { get; set; }
+        public TWinCard WindCard;
 
-        public TWinPaiXing WinPaiXing { get; set; }
+        public TWinPaiXing WinPaiXing;
 
-        public TFenDing FenDing { get; set; }
+        public TFenDing FenDing;
 
         public int GetWinnerNextSeatIndex()
         {

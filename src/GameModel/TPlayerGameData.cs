@@ -15,7 +15,7 @@ namespace GameModel
         public int ChangeMoney { get; set; }
         public THandTiCard HandTiCard { get; set; }
         public THandWeiCard HandWeiCard { get; set; }
-        public TWinHuaYang WinHuaYang { get; set; }
+        public TWinHuaYang WinHuaYang;
         public bool IsBaKuai;
         public TTableHuXi TableHuXi
         {

@@ -131,6 +131,27 @@ namespace Components.GameProp
             playOneShot(seat, ExpiredClip);
         }
 
+        // 道具面板（PropScene）不分座位，用公共音源播放。
+        public void PlayUpgrade()
+        {
+            playOneShot(UpgradeClip);
+        }
+
+        public void PlayLaunched()
+        {
+            playOneShot(LaunchedClip);
+        }
+
+        public void PlayRevival()
+        {
+            playOneShot(RevivalClip);
+        }
+
+        public void PlayExpired()
+        {
+            playOneShot(ExpiredClip);
+        }
+
         /// <summary>
         /// Write-only; true mutes every play until it is set back to false.
         /// </summary>

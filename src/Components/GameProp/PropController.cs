@@ -375,7 +375,7 @@ namespace Components.GameProp
 		{
 			// The list is logged even when no net client is set. In that case the method returns
 			// false without sending.
-			EngineImport.UnityImport.printStringList("SendMsg:", strList, System.DateTime.Now.Ticks);
+			GameBase.EngineImport.UnityImport.printStringList("SendMsg:", strList, System.DateTime.Now.Ticks);
 			return m_NetClient != null && m_NetClient.sendData(SysImport.getDefaultEncoding(), m_CustomCommunicationEncoding, strList);
 		}
         #endregion

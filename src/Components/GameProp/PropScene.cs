@@ -315,12 +315,12 @@ namespace Components.GameProp
         }
 
         /// <summary>
-        /// The timer is shown and restarted only in the ready, leisure and cd states. When it
+        /// The timer is shown and restarted only in the ready, activity (leisure) and cd states. When it
         /// finishes, OnTimeFinish asks the controller for a fresh status.
         /// </summary>
         private void updateCoolDownTime(TEquipedPropStatus statusInfo)
         {
-            bool flag = statusInfo.status == TEquipedStatus.esReady || statusInfo.status == TEquipedStatus.esLeisure || statusInfo.status == TEquipedStatus.esCd;
+            bool flag = statusInfo.status == TEquipedStatus.esReady || statusInfo.status == TEquipedStatus.esActivity || statusInfo.status == TEquipedStatus.esCd;
             CoolDownTime.gameObject.SetActive(flag);
             if (flag)
             {
@@ -466,7 +466,7 @@ namespace Components.GameProp
             updateUpgradeInfo(statusInfo);
             TextProgress.text = StoreMessages.formatPropProgress(statusInfo.duiJu, statusInfo.duiJuLimit);
             updateCoolDownTime(statusInfo);
-            PropStatusUpdateAction(statusInfo);
+            PropStatusUpdateAction?.Invoke(statusInfo);
             if (!flag)
             {
                 return;

@@ -85,7 +85,7 @@ namespace Components.GameProp
                 return;
 
             var value = string.Empty;
-            var fileName = EngineImport.UnityImport.getValidFileName(m_ArchivesFileName);
+            var fileName = GameBase.EngineImport.UnityImport.getValidFileName(m_ArchivesFileName);
             var errorInfo = string.Empty;
             // On a read failure the error is logged, and the list is still rebuilt from whatever
             // value holds.
@@ -101,7 +101,7 @@ namespace Components.GameProp
             if (string.IsNullOrEmpty(m_ArchivesFileName))
                 return;
 
-            var fileName = EngineImport.UnityImport.getValidFileName(m_ArchivesFileName);
+            var fileName = GameBase.EngineImport.UnityImport.getValidFileName(m_ArchivesFileName);
             var errorInfo = string.Empty;
             if (!CryptoBase64TextFile.writeFile(fileName, Configs.gameKey, userListToString(), false, out errorInfo))
             {
@@ -147,6 +147,12 @@ namespace Components.GameProp
         }
 
         Dictionary<string, TPlayerPropItem> m_ItemsMap = new Dictionary<string, TPlayerPropItem>();
+
+        private PropUserList()
+        {
+            setArchivesFile(csPropProcessArchives);
+            loadRecords();
+        }
 
         /// <summary>
         /// True only when a record exists, its server id differs ignoring case, and its progress is

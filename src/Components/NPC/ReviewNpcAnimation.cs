@@ -33,6 +33,7 @@ namespace Components.NPC
             ReviewBox reviewBox = obj.GetComponent<ReviewBox>();
             reviewBox.SetCamera(m_NpcAnimation.m_Camera);
             reviewBox.SetMessage(message);
+            reviewBox.SetDelegate(reviewDelegate);
         }
 
         public static GameObject InstanceReviewPrefab(IReviewDelegate reviewDelegate, string message)

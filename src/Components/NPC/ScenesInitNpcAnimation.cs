@@ -6,7 +6,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using GameBase.SerializeField;
 
 namespace Components.NPC
 {

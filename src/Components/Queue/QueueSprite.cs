@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
-using GameBase.SerializeField;
 
 namespace Components.Queue
 {

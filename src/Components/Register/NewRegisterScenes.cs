@@ -305,7 +305,7 @@ namespace Components.Register {
             regData.Password = CheckItemPassword.InputValue;
             if (activityIndex == 0) {
                 regData.RegionCode = "43";
-                regData.Sex = ToggleMale.isOn ? GameBase.TSex.raMale : GameBase.TSex.raFemale;
+                regData.Sex = ToggleMale.isOn ? GameBase.TSex.sxMale : GameBase.TSex.sxFemale;
                 regData.Token = CheckItemVerifyCode.Token;
             }
             else if (activityIndex == 1) {
@@ -379,6 +379,7 @@ namespace Components.Register {
             regComm.GameSign = gameSign;
             regComm.UDID = udid;
             regComm.RegisterUrl = registerUrl;
+            regComm.AgreementUrl = agreementUrl;
             regComm.FetchCodeUrl = fetchCodeUrl;
 
             return scenes;

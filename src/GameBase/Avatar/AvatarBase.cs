@@ -223,7 +223,7 @@ namespace GameBase.Avatar
             return false;
         }
 
-        public bool crossFadeQueued(AnimationClip clip, float fadeLength)
+        public bool crossFadeQueued(AnimationClip clip, float fadeLength = 0.3f)
         {
             if (clip != null && m_Character != null)
             {

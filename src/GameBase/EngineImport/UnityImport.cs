@@ -11,7 +11,7 @@ using GameBase;
 
 namespace GameBase.EngineImport
 {
-	public class UnityImport
+	public static class UnityImport
 	{
 		private static System.Text.StringBuilder gStringBuilder;
 
@@ -408,7 +408,7 @@ namespace GameBase.EngineImport
             }
 		}
 
-		public static Rect GetScreenRect(RectTransform rectTransform, Camera cam = null)
+		public static Rect GetScreenRect(this RectTransform rectTransform, Camera cam = null)
 		{
 			// This returns the four corners of the RectTransform in World Space
 			Vector3[] worldCorners = new Vector3[4];

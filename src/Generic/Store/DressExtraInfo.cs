@@ -19,9 +19,9 @@ namespace Generic.Store
 		public string name;
 		
 		/// <summary>
-		/// Given in seconds, counted from purchase; -1 means the item does not expire.
+		/// Given in milliseconds, counted from purchase; -1 means the item does not expire.
 		/// </summary>
-		public long val_time; //时效性道具  从购买的那一刻算起所能用的时间，单位为秒，非时效性道具为-1
+		public long val_time; //时效性道具  从购买的那一刻算起所能用的时间，单位为毫秒，非时效性道具为-1
 		public long price = 0;//服饰道具的价格定义
 		public List<string> scenes = new List<string>();
 		

@@ -558,7 +558,7 @@ namespace Generic.Store
 		{
 			this.removeSellProp(newProp);
 			TStoreOwnProp ownProp = new TStoreOwnProp();
-			int index = this.indexOfId(newProp.id, this.m_PropData);
+			int index = this.indexOfRes(newProp.attribute.res, this.m_PropData);
 			if (index >= 0)
 			{
 				TDressProp dressProp = this.m_PropData[index];
@@ -587,7 +587,9 @@ namespace Generic.Store
 
 		private void resetDressInfo(string resId, long remainTime)
 		{
-			int index = this.indexOfId(resId, this.m_PropData);
+			int index = this.indexOfRes(resId, this.m_PropData);
+			if (index < 0)
+				return;
 			TDressProp dressProp = this.m_PropData[index];
 			using (List<TDressProp>.Enumerator enumerator = this.m_PropData.GetEnumerator())
 			{

@@ -122,6 +122,8 @@ namespace Generic.Store
 					GAImportBase.BuyProp(prop.id);
 					this.m_DressPropComm.BuyProp(prop.id, doReceiveOperatePropResult);
 				}
+				else
+					this.operationResultAction(string.Empty, null);
 			}
 			else if (prop.storeType == TStoreCategory.stProp)
 			{
@@ -140,6 +142,8 @@ namespace Generic.Store
 					GAImportBase.PropEquip(prop.id);
 					this.m_DressPropComm.EquipProp(prop.id, doReceiveOperatePropResult);
 				}
+				else
+					this.operationResultAction(string.Empty, null);
 			}
 		}
 

@@ -67,7 +67,7 @@ namespace Generic.Store
             for (int i = 0; i < m_DressObjects.Count; i++)
                 m_DressObjects[i].isAutoChrRotation = (i == index);
 
-            EngineImport.UnityImport.freeAndNil(ref m_SelectedEffect);
+            GameBase.EngineImport.UnityImport.freeAndNil(ref m_SelectedEffect);
             if (index >= 0 && index < m_DressObjects.Count)
             {
                 var dressTransform = DressUI.GetCellRectTransform(index);
@@ -269,7 +269,7 @@ namespace Generic.Store
                 m_ReferencePlayerInfoView.UpdateMoney(result.remainMoney);
                 m_ReferencePlayerInfo.m_Avatar.setAvatarItemByCategory(result.item.type, result.item);
                 var boughtProp = m_DressPropStore.GetPropById(result.item.combineId);
-                GAImportBase.BuyDress(result.item.combineId, boughtProp.price.money, false);
+                GAImportBase.BuyDress(result.item.combineId, boughtProp.salePrice.money, false);
                 directyChangeClothing(true, result.item);
 
                 DressUI.ShowDetail(boughtProp);

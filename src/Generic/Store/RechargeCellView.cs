@@ -18,7 +18,7 @@ namespace Generic.Store
 
         public void Clear()
         {
-            EngineImport.UnityImport.freeAndNil(ref m_ProductObject);
+            GameBase.EngineImport.UnityImport.freeAndNil(ref m_ProductObject);
             this.TextPrice.text = string.Empty;
             this.TextMoney.text = string.Empty;
             this.TextName.text = string.Empty;
@@ -27,7 +27,7 @@ namespace Generic.Store
 
         public void SetInfo(TProduct info, GameObject productPrefab)
         {
-            EngineImport.UnityImport.freeAndNil(ref m_ProductObject);
+            GameBase.EngineImport.UnityImport.freeAndNil(ref m_ProductObject);
             m_ProductObject = Instantiate(productPrefab, ProductParent.position, ProductParent.rotation) as GameObject;
             m_ProductObject.transform.SetParent(ProductParent);
             m_ProductObject.transform.localScale = Vector3.one;

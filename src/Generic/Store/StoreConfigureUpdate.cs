@@ -45,7 +45,7 @@ namespace Generic.Store
 		{
 			if (DressExtraConfigs.instance().parseJsonData(text))
 			{
-				DressExtraConfigs.instance().save();
+				DressExtraConfigs.instance().save(false);
 			}
 			else
 			{

@@ -153,7 +153,7 @@ namespace Generic.Store
 
         /// <summary>
         /// Adds the remaining milliseconds to the local current time and prints that calendar date,
-        /// so the result shifts with the device clock and time zone.
+        /// rounded up to the next day, so the result shifts with the device clock and time zone.
         /// </summary>
         private static string formatPurchasedDressValidDay(long msRemainTime)
         {
@@ -162,7 +162,7 @@ namespace Generic.Store
 
             if (expireTime.TimeOfDay.TotalSeconds > 0)
             {
-                expireTime.AddDays(1);
+                expireTime = expireTime.AddDays(1);
             }
             return string.Format(StoreMessages.Dress_Store_Purchased_Valid_Time,
                 expireTime.Year, expireTime.Month, expireTime.Day);
@@ -398,10 +398,10 @@ namespace Generic.Store
 
         private static string getPropPurchaseCaption(TDressProp prop)
         {
-            // Only locally stored props change caption. Expired ones get the renewal caption and
+            // Only player-owned props change caption. Expired ones get the renewal caption and
             // unexpired unequipped ones the dress-up caption. Every other case, including
-            // non-local and equipped props, gets the purchase caption.
-            if (prop.storeType == TPropStoreType.pstLocal)
+            // props not owned and equipped props, gets the purchase caption.
+            if (prop.storeType == TStoreCategory.stPlayerProp)
             {
                 if (prop.isExpired)
                 {
