@@ -9,6 +9,7 @@ namespace GameBase
         private const int GB2312CodePage = 936;
         private static bool g_IsEncodingProviderRegistered = false;
         private static Encoding g_GB2312Encoding = null;
+        private static readonly Encoding g_DefaultEncoding = new UTF8Encoding(false);
 
         // .NET 默认没有 GB2312（代码页 936），程序集加载时先注册代码页编码。
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -52,10 +53,10 @@ namespace GameBase
             return value ? 1 : 0;
         }
 
-        // 程序内部（文件、日志）的编码。
+        // 程序内部（文件、日志）的编码：UTF-8，写文件时不带 BOM。
         public static Encoding getDefaultEncoding()
         {
-            return Encoding.UTF8;
+            return g_DefaultEncoding;
         }
 
         public static Encoding getGB2312Encoding()

@@ -1,4 +1,5 @@
-// Stand-in of the game's hall server: hall sign-in, queue and keep-alive.
+// Stand-in of the game's hall server: hall sign-in, queue and keep-alive; the queue seats the player at a table
+// (Table.cs) whose room messages come over this same connection.
 namespace GameServer;
 
 public class HallService
@@ -6,6 +7,7 @@ public class HallService
     readonly Server m_Server;
     readonly Hall m_Hall;
     readonly Session m_Session;
+    Table m_Table;
 
     public HallService(Server server, Hall hall, Session session)
     {
@@ -15,6 +17,16 @@ public class HallService
         session.On("<ch_Logon>", Logon);
         session.On("<ch_Queue>", Queue);
         session.On("<ch_Living>", _ => { });
+        session.On("<c_Delay>", _ => { });
+        foreach (var tag in new[] { "<cg_Da_Pai>", "<cg_Eat_Pai>", "<cg_Pen_Pai>", "<cg_Win_Pai>", "<cg_Null_Pai>" })
+        {
+            var t = tag;
+            session.On(t, f => m_Table?.Post(t, f));
+        }
+        session.On("<cg_Qiju_Start>", _ => m_Table?.RequestStart());
+        session.On("<cg_Qiju_PlayerOut>", _ => { m_Table?.Leave(); m_Table = null; });
+        session.On("<cg_Chat>", f => m_Table?.Chat(f.ElementAtOrDefault(1) ?? "", f.ElementAtOrDefault(2) ?? ""));
+        session.On("<cg_Svr_Replace>", f => m_Table?.SetAutoPlay(f.ElementAtOrDefault(2) == "1"));
     }
 
     void Logon(List<string> f)
@@ -33,9 +45,18 @@ public class HallService
         m_Session.Send("<sh_Init_Finish>");
     }
 
+    /// <summary>&lt;ch_Queue&gt; 1 seats the player at a new table (or readies it at its table); 0 leaves the queue.</summary>
     void Queue(List<string> f)
     {
         bool queued = f.ElementAtOrDefault(0) == "1";
         m_Session.Send("<sh_Queue_Self>", queued);
+        if (!queued || m_Session.Account == null) return;
+        if (m_Table != null && !m_Table.Closed)
+        {
+            m_Table.RequestStart();
+            return;
+        }
+        m_Table = new Table(m_Session, m_Hall);
+        m_Table.Seat();
     }
 }

@@ -17,6 +17,13 @@ public class Account
     public int Grade = 1;
     public string RegionId = "0";
     public string RegionName = "";
+    // web stand-in (WebAccounts/WebStores): money, registration data, owned dresses/props by id, purchases
+    public long Money = Server.NewPlayerMoney;  // 悟性
+    public long Coin;                           // 金币
+    public long Wx;                             // 微信 (app-store recharge, never paid here)
+    public string RealName = "", IdNumber = "", RegisterInfo = "";
+    public readonly Dictionary<string, OwnedItem> Items = new(StringComparer.OrdinalIgnoreCase);
+    public readonly List<string> Purchases = new();
 }
 
 public class Hall
@@ -32,6 +39,7 @@ public class Hall
 public class Server
 {
     public const long NewPlayerChip = 1000;
+    public const long NewPlayerMoney = 50000;
     public static readonly object StateLock = new();
     public static bool Quiet { get; set; }
     public static void Log(string line) { if (!Quiet) Console.WriteLine(line); }
@@ -39,14 +47,26 @@ public class Server
     public readonly Dictionary<string, Account> Accounts = new(StringComparer.OrdinalIgnoreCase);
     public readonly List<Hall> Halls = new();
     public int EntrancePort { get; private set; }
+    /// <summary>Web stand-in: port wanted (0 = any free port) and dress-config file (null = WebDressConfigs.txt), set before Start.</summary>
+    public int WebPortSetting;
+    public string DressConfigPath;
+    public int WebPort { get; private set; }
+    public WebServer Web { get; private set; }
+    public WebDressConfig DressConfig { get; private set; } = new();
     readonly CancellationTokenSource m_Stop = new();
     readonly List<TcpListener> m_Listeners = new();
 
     /// <summary>Starts the entrance on entrancePort and the halls on the ports after hallBasePort (0 = any free port).</summary>
-    public void Start(int entrancePort, int hallBasePort)
+    /// <summary>hallCount above two adds more halls (for the client's paging of the server list).</summary>
+    public void Start(int entrancePort, int hallBasePort, int hallCount = 2)
     {
+        DressConfig = WebDressConfig.Load(DressConfigPath ?? WebDressConfig.DefaultPath);
+        Web = new WebServer(this);
+        WebPort = Web.Start(WebPortSetting);
         EntrancePort = Listen(entrancePort, s => new EntranceService(this, s));
         Halls.Add(new Hall { Name = "新手场", Multiple = 1, MaxPersons = 400, LeastMoney = 100 });
+        for (int i = 2; i < hallCount; i++)
+            Halls.Add(new Hall { Name = $"{i}号场", Multiple = (ulong)i, MaxPersons = 300, LeastMoney = 100 * i });
         Halls.Add(new Hall { Name = "高手场", Multiple = 10, MaxPersons = 200, LeastMoney = 5000 });
         for (int i = 0; i < Halls.Count; i++)
         {
@@ -79,6 +99,7 @@ public class Server
     {
         m_Stop.Cancel();
         foreach (var l in m_Listeners) l.Stop();
+        Web?.Stop();
         lock (StateLock)
             foreach (var h in Halls) foreach (var s in h.Sessions.ToList()) s.Close();
     }

@@ -22,9 +22,12 @@ namespace UnityHost
             "call <Type>.<Method> [args]  a public method on the live component of that type, or a static one (args: \"quoted\" for spaces, a,b for arrays, null)",
             "add <Type>              a new GameObject carrying that component, with the scene's deserialisation defaults",
             "drag <path> <target path> | drag <path> <dx> <dy>   drags the object (a hand card) onto another or by screen pixels",
+            "hover <path>            the pointer over the object (pointer enter, OnMouseEnter: hints)",
             "key <KeyCode>           the key down for a frame, then up",
             "wait <seconds>          runs frames for that long before the next command",
             "quit                    OnApplicationQuit, then exit",
+            "paths: Root/Child/Grandchild by GameObject names as show prints them (siblings sharing a name: name, name#1, name#2 ...);",
+            "       quote a path with spaces in type and drag (\"A/New Game Object/B\")",
         };
 
         KeyCode? m_KeyToRelease;
@@ -54,6 +57,7 @@ namespace UnityHost
                     case "add": Add(rest); break;
                     case "key": Key(rest); break;
                     case "drag": Drag(rest); break;
+                    case "hover": Hover(rest); break;
                     case "wait":
                         if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out wait) || wait < 0)
                         {
@@ -92,6 +96,7 @@ namespace UnityHost
 
         void Show(string path)
         {
+            path = Unquote(path.Trim());
             var sb = new StringBuilder();
             if (path.Length > 0)
             {
@@ -151,10 +156,15 @@ namespace UnityHost
                     continue;
                 }
                 names.Add(c.GetType().Name);
+                string value = ScriptValue(c);
+                if (value != null)
+                {
+                    animator += " " + c.GetType().Name + ".Value=" + value;
+                }
                 if (c is Animator an)
                 {
                     string p = AnimatorParams(an);
-                    if (p.Length > 0) animator = " Animator{" + p + "}";
+                    if (p.Length > 0) animator += " Animator{" + p + "}";
                 }
             }
             if (names.Count > 0)
@@ -172,7 +182,29 @@ namespace UnityHost
             for (int i = 0; i < tr.childCount; ++i)
             {
                 GameObject child = tr.GetChild(i).gameObject;
-                ShowObject(sb, child, path + "/" + child.name);
+                ShowObject(sb, child, path + "/" + Segment(child));
+            }
+        }
+
+        /// <summary>A project script's public Value (a card's number, a digit sprite's amount), which its look stands for.</summary>
+        static string ScriptValue(Component c)
+        {
+            if (c.GetType().Assembly != SceneTable.GameAssembly)
+            {
+                return null;
+            }
+            PropertyInfo p = c.GetType().GetProperty("Value", BindingFlags.Public | BindingFlags.Instance);
+            if (p == null || !p.CanRead || p.GetIndexParameters().Length > 0 || !(p.PropertyType.IsPrimitive || p.PropertyType.IsEnum))
+            {
+                return null;
+            }
+            try
+            {
+                return System.Convert.ToString(p.GetValue(c), CultureInfo.InvariantCulture);
+            }
+            catch (Exception)
+            {
+                return null;
             }
         }
 
@@ -242,10 +274,25 @@ namespace UnityHost
         static GameObject FindChild(Transform parent, string[] parts, int index)
         {
             GameObject inactive = null;
+            string name = parts[index];
+            int wanted = -1, seen = -1;
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out wanted) && !HasChild(parent, name))
+            {
+                name = name.Substring(0, hash);
+            }
+            else
+            {
+                wanted = -1;
+            }
             for (int i = 0; i < parent.childCount; ++i)
             {
                 Transform c = parent.GetChild(i);
-                if (c.gameObject.name != parts[index])
+                if (c.gameObject.name != name)
+                {
+                    continue;
+                }
+                if (wanted >= 0 && ++seen != wanted)
                 {
                     continue;
                 }
@@ -265,20 +312,57 @@ namespace UnityHost
             return inactive;
         }
 
+        static bool HasChild(Transform parent, string name)
+        {
+            for (int i = 0; i < parent.childCount; ++i)
+            {
+                if (parent.GetChild(i).gameObject.name == name)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public static string PathOf(GameObject go)
         {
             var parts = new List<string>();
             for (Transform t = go.transform; t != null; t = t.parent)
             {
-                parts.Insert(0, t.gameObject.name);
+                parts.Insert(0, t.parent == null ? t.gameObject.name : Segment(t.gameObject));
             }
             return string.Join("/", parts);
+        }
+
+        /// <summary>A child's name in a path; where siblings share the name, the second and later are "name#1", "name#2" ...</summary>
+        static string Segment(GameObject go)
+        {
+            Transform parent = go.transform.parent;
+            if (parent == null)
+            {
+                return go.name;
+            }
+            int k = 0;
+            for (int i = 0; i < parent.childCount; ++i)
+            {
+                Transform c = parent.GetChild(i);
+                if (c == go.transform)
+                {
+                    break;
+                }
+                if (c.gameObject.name == go.name)
+                {
+                    ++k;
+                }
+            }
+            return k == 0 ? go.name : go.name + "#" + k;
         }
 
         // ---------------------------------------------------------------- click / type / key
 
         void Click(string target)
         {
+            target = Unquote(target.Trim());
             if (target.Length == 0)
             {
                 Console.WriteLine("error: click <path|label>");
@@ -309,7 +393,70 @@ namespace UnityHost
                 return;
             }
             string path = PathOf(go);
+            if (!HasPointerHandler(go) && HasMessage(go, "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton"))
+            {
+                // a 3D object with a collider (the chest): Unity sends it the mouse messages
+                go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+                Console.WriteLine("clicked " + path + " (mouse messages)");
+                return;
+            }
             Console.WriteLine(UnityUI.Click(go) ? "clicked " + path : "click not taken by " + path + " (the log says why)");
+        }
+
+        void Hover(string target)
+        {
+            target = Unquote(target.Trim());
+            GameObject go = Find(target);
+            if (go == null)
+            {
+                Console.WriteLine("error: no object " + target);
+                return;
+            }
+            HostDriver.Post(() =>
+            {
+                bool ui = UnityUI.Enter(go);
+                go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+                Console.WriteLine("pointer over " + PathOf(go) + (ui || HasMessage(go, "OnMouseEnter") ? string.Empty : " (nothing there reacts)"));
+            });
+        }
+
+        static bool HasPointerHandler(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                foreach (Component c in t.gameObject.GetComponents<Component>())
+                {
+                    if (c is IPointerClickHandler || c is IPointerDownHandler || c is IPointerUpHandler)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        static bool HasMessage(GameObject go, params string[] names)
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                if (!(c is MonoBehaviour))
+                {
+                    continue;
+                }
+                for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    foreach (string n in names)
+                    {
+                        if (t.GetMethod(n, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null)
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
         }
 
         void Drag(string rest)

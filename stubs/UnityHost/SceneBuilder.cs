@@ -18,7 +18,8 @@ namespace UnityHost
         public readonly List<Node> Children = new List<Node>();
         public readonly List<ListFill> Lists = new List<ListFill>();
         public bool Active = true;
-        internal GameObject Built;
+        /// <summary>Set for a prefab the scene file points at: the object is Resources' placeholder asset of that path, not a scene object.</summary>
+        public string PrefabPath;
 
         public Node(string name, params string[] scripts)
         {
@@ -65,6 +66,12 @@ namespace UnityHost
             Active = false;
             return this;
         }
+
+        /// <summary>A prefab asset (Resources' placeholder of that path) holding these scripts; refer to it as "@path".</summary>
+        public static Node Prefab(string path, params string[] scripts)
+        {
+            return new Node(path, scripts) { PrefabPath = path };
+        }
     }
 
     public sealed class ListFill
@@ -84,6 +91,8 @@ namespace UnityHost
         public readonly List<Node> Roots = new List<Node>();
         readonly List<string[]> m_Wires = new List<string[]>();
         readonly List<string[]> m_Events = new List<string[]>();
+        readonly List<Node> m_Prefabs = new List<Node>();
+        readonly List<KeyValuePair<string, Func<Type, object>>> m_Defaults = new List<KeyValuePair<string, Func<Type, object>>>();
 
         public SceneDef(string name, params Node[] roots)
         {
@@ -102,6 +111,21 @@ namespace UnityHost
         public SceneDef On(string sourcePath, string typeDotMember, string targetPath, string typeDotMethod)
         {
             m_Events.Add(new[] { sourcePath, typeDotMember, targetPath, typeDotMethod });
+            return this;
+        }
+
+        /// <summary>A prefab asset the scene's fields point at (see Node.Prefab); its path in Wire is "@" + path.</summary>
+        public SceneDef Prefab(Node prefab)
+        {
+            m_Prefabs.Add(prefab);
+            return this;
+        }
+
+        /// <summary>An Inspector value the scene's (and its prefabs') objects of that type hold where the script's own
+        /// default is empty (0, null, an empty array or list): "Type.field" (or a settable property) and a maker given its type.</summary>
+        public SceneDef Default(string typeDotField, Func<Type, object> make)
+        {
+            m_Defaults.Add(new KeyValuePair<string, Func<Type, object>>(typeDotField, make));
             return this;
         }
 
@@ -130,6 +154,16 @@ namespace UnityHost
                 go.SetActive(false);
                 m_RootObjects.Add(go);
                 Create(root, go, root.Name);
+            }
+            foreach (Node prefab in m_Prefabs)
+            {
+                var asset = Resources.Load(prefab.PrefabPath, typeof(GameObject)) as GameObject;
+                if (asset == null)
+                {
+                    Warn("no prefab " + prefab.PrefabPath);
+                    continue;
+                }
+                Create(prefab, asset, "@" + prefab.PrefabPath);
             }
             // 2. the list fields
             foreach (Placed p in m_Placed.ToList())
@@ -160,11 +194,12 @@ namespace UnityHost
                     NewEvents(c);
                 }
             }
-            // 5. persistent listeners
+            // 5. persistent listeners, and the Inspector values the script defaults leave empty
             foreach (string[] e in m_Events)
             {
                 AddListener(e[0], e[1], e[2], e[3]);
             }
+            ApplyDefaults();
             // 6. load: activate the roots in order (Awake, OnEnable)
             for (int i = 0; i < Roots.Count; ++i)
             {
@@ -215,6 +250,59 @@ namespace UnityHost
                     }
                 }
             }
+        }
+
+        void ApplyDefaults()
+        {
+            var objects = m_RootObjects.Where(g => g != null).Concat(m_Placed.Where(p => p.Node.PrefabPath != null).Select(p => p.Go)).ToList();
+            foreach (var d in m_Defaults)
+            {
+                int dot = d.Key.LastIndexOf('.');
+                Type t = SceneTable.FindType(d.Key.Substring(0, dot), false);
+                if (t == null)
+                {
+                    Warn("no script " + d.Key.Substring(0, dot));
+                    continue;
+                }
+                foreach (GameObject go in objects)
+                {
+                    foreach (Component c in go.GetComponentsInChildren(t, true))
+                    {
+                        string member = d.Key.Substring(dot + 1);
+                        FieldInfo f = FieldOf(c.GetType(), member);
+                        PropertyInfo pi = f != null ? null : c.GetType().GetProperty(member, BindingFlags.Public | BindingFlags.Instance);
+                        if (f == null && (pi == null || !pi.CanRead || !pi.CanWrite))
+                        {
+                            continue;
+                        }
+                        Type mt = f != null ? f.FieldType : pi.PropertyType;
+                        object v = f != null ? f.GetValue(c) : pi.GetValue(c);
+                        bool empty = v == null || (v is ICollection col && col.Count == 0)
+                            || (mt.IsValueType && v.Equals(Activator.CreateInstance(mt)));
+                        if (empty)
+                        {
+                            if (f != null) f.SetValue(c, d.Value(mt));
+                            else pi.SetValue(c, d.Value(mt));
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>Placeholder assets for an array or List&lt;&gt; field of asset type (materials, meshes, clips).</summary>
+        public static object AssetList(Type fieldType, IEnumerable<string> paths)
+        {
+            Type et = fieldType.IsArray ? fieldType.GetElementType() : fieldType.GetGenericArguments()[0];
+            List<object> values = paths.Select(p => (object)Resources.Load(p, et)).ToList();
+            if (fieldType.IsArray)
+            {
+                Array arr = Array.CreateInstance(et, values.Count);
+                for (int i = 0; i < values.Count; ++i) arr.SetValue(values[i], i);
+                return arr;
+            }
+            var list = (IList)Activator.CreateInstance(fieldType);
+            foreach (object v in values) list.Add(v);
+            return list;
         }
 
         void CreateChild(Node child, GameObject parent, string path)
@@ -331,8 +419,9 @@ namespace UnityHost
             f.SetValue(c, v);
         }
 
-        /// <summary>A null reference field of a script refers to the scene object named like the field (without m_, any case)
-        /// that carries the field's type, or, for a project script's type, to that script on the same object.</summary>
+        /// <summary>A null reference field of a script refers, for a project script's type, to that script on the same object;
+        /// else to the scene object named like the field (without m_, any case) that carries the field's type: the object's
+        /// own descendant of that name, or the only one in the scene.</summary>
         void WireByName(Placed owner, Component c)
         {
             foreach (FieldInfo f in SerializedFields(c.GetType()))
@@ -359,11 +448,17 @@ namespace UnityHost
                 if (value == null)
                 {
                     string want = f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name;
-                    var hits = m_Placed.Where(p => string.Equals(p.Node.Name, want, StringComparison.OrdinalIgnoreCase) && p.Go != owner.Go)
-                        .Select(p => ElementOf(p.Go, ft)).Where(v => v != null).ToList();
-                    if (hits.Count == 1)
+                    var named = m_Placed.Where(p => string.Equals(p.Node.Name, want, StringComparison.OrdinalIgnoreCase) && p.Go != owner.Go
+                        && ElementOf(p.Go, ft) != null).ToList();
+                    // the object's own child of that name first, else the one object of that name in the scene
+                    var own = named.Where(p => p.Path.StartsWith(owner.Path + "/")).ToList();
+                    if (own.Count == 1)
                     {
-                        value = hits[0];
+                        value = ElementOf(own[0].Go, ft);
+                    }
+                    else if (named.Count == 1)
+                    {
+                        value = ElementOf(named[0].Go, ft);
                     }
                 }
                 if (value != null)

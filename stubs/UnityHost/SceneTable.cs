@@ -124,12 +124,30 @@ namespace UnityHost
                     .List("HuPopList", seats.Select(s => new Node("HuPop_" + s).Inactive())),
                 new Node("RoomBalanceManager", "GameModel.RoomBalanceManager")
                     .List("goldIngostsTarget", anchors.Select(s => new Node("GoldIngots_" + s)))
-                    .List("roomBalances", seats.Select(s => new Node("RoomBalance_" + s, "GameModel.RoomBalance")))
-                    .Asset("goldIngotsPrefab", "GoldIngots"),
+                    .List("roomBalances", seats.Select(s => new Node("RoomBalance_" + s, "GameModel.RoomBalance"))),
                 new Node("BtnStart", "UnityEngine.UI.Button"),
                 new Node("TuoGuanObj", "UnityEngine.UI.Button").Inactive(),
                 new Node("GameRoomScene", "GameRoomScene", "GameModel.GameModelScene", "Chest.ChestScene", "RoomInfo", "ChatManager", "GameHallScene")
                     .List("UserBubbles", seats.Select(s => new Node("Bubble_" + s, "ChatBubble"))));
+
+            // the card prefab (ScripCardSprite: a material per card number 0..20, the full and the half mesh) that the deal
+            // machine clones for the stock (with the marker of where a peng came from), and the capacities the card lists hold in the Inspector
+            scene.Prefab(Node.Prefab("ScripCard", "ScripCardSprite", "BumpDirection"))
+                 .Wire("DealCardMachine", "DealCardMachine.DealCardObject", "@ScripCard")
+                 .Default("ScripCardSprite.ScripMaterials", t => SceneDef.AssetList(t, Enumerable.Range(0, 21).Select(i => "Cards/Card" + i)))
+                 .Default("ScripCardSprite.ScripMesh", t => SceneDef.AssetList(t, new[] { "Cards/FullMesh", "Cards/HalfMesh" }))
+                 .Default("BumpDirection.m_Postion", t => new List<Vector3> { new Vector3(-20f, 0f, 0f), new Vector3(0f, 20f, 0f), new Vector3(20f, 0f, 0f) })
+                 .Default("CardListSprite.MaxCardCount", t => DeckSize)
+                 .Default("ScripCardListSprite.MaxCardCount", t => FaceCount);
+
+            // the gold ingot prefab of the settlement animation (a colour per point value 1, 2, 4, 5, 6, 8, 10), the point
+            // text colours (top, bottom) of each seat's settlement, and a material on every renderer
+            scene.Prefab(Node.Prefab("GoldIngots", "GameModel.GoldIngots"))
+                 .Wire("RoomBalanceManager", "RoomBalanceManager.goldIngotsPrefab", "@GoldIngots")
+                 .Default("GameModel.GoldIngots.colors", t => new List<Color> { Color.white, Color.green, Color.cyan, Color.blue, Color.magenta, Color.yellow, Color.red })
+                 .Default("GameModel.RoomBalance.textWinnerColor", t => new List<Color> { Color.yellow, Color.red })
+                 .Default("GameModel.RoomBalance.textLoserColor", t => new List<Color> { Color.white, Color.gray })
+                 .Default("UnityEngine.MeshRenderer.sharedMaterials", t => SceneDef.AssetList(t, new[] { "Materials/Default" }));
 
             scene.Wire("GameOverLayer", "GameOverLayer.PlayerManager", "RoomPlayerMgr")
                  .Wire("RoomBalanceManager", "RoomBalanceManager.roomPlayerInfoManager", "RoomPlayerInfoMgr")
@@ -189,6 +207,11 @@ namespace UnityHost
                     .List("playerBalanceInfos", Enumerable.Range(0, rows).Select(i => new Node("Row" + i, "BalanceScene.PlayerBalanceInfo")))
                     .Strings("HuaYangTitle", HuaYangTitles()));
         }
+
+        /// <summary>The deck: 20 faces (小 一..十, 大 壹..拾) four times. A card list of the table holds at most the deck,
+        /// a column list (the hand, the melds) at most a column per face.</summary>
+        const int FaceCount = 20;
+        const int DeckSize = FaceCount * 4;
 
         // ------------------------------------------------------------------ parts several scenes hold
 

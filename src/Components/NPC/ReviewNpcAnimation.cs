@@ -1,6 +1,6 @@
 /*
  * Shows the NPC with its subtitle panel hidden and places an instance of ReviewBoxPrefab under the
- * NPC's MessageBoxParent, giving it the NPC's camera and the message. InstanceReviewPrefab returns
+ * NPC's MessageBoxParent, giving it the NPC's camera, the message and the review delegate. InstanceReviewPrefab returns
  * the wrapper, and no completion is reported from here.
  */
 using UnityEngine;

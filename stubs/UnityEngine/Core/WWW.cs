@@ -1,6 +1,6 @@
 // Stand-in of the Unity 4.6 engine: WWW does real HTTP with HttpClient and can be yielded on in a coroutine.
 // The environment variable UNITY_WWW_REDIRECT ("host1=127.0.0.1:8080,host2=..." or "*=127.0.0.1:8080") rewrites the
-// host:port of the URLs, so the web services the scripts name are reached on this machine's stand-in.
+// host:port of the URLs (and https to http), so the web services the scripts name are reached on this machine's stand-in.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -58,6 +58,7 @@ namespace UnityEngine
             }
             if (target == null) return url;
             UriBuilder b = new UriBuilder(uri);
+            if (b.Scheme == Uri.UriSchemeHttps) b.Scheme = Uri.UriSchemeHttp; // the stand-ins speak plain HTTP
             int colon = target.LastIndexOf(':');
             int port;
             if (colon > 0 && int.TryParse(target.Substring(colon + 1), out port)) { b.Host = target.Substring(0, colon); b.Port = port; }

@@ -1,0 +1,50 @@
+namespace Game.Tests;
+
+/// <summary>J3: entrance sign-in against the game-server stand-in.</summary>
+[Collection("server")]
+public class SignInTests
+{
+    public static readonly string[] Login =
+    {
+        "wait 1",
+        "type Login(Clone)/InputUserName.InputFieldItem alice",
+        "type Login(Clone)/InputPassword.InputFieldItem secret",
+        "call LoginScene.OnLoginClicked",
+        "wait 2",
+        "show",
+    };
+
+    [Fact]
+    public void Login_ShowsPlayerInfoAndServerList()
+    {
+        using var server = new GameServerRun();
+        server.AddPlayer("alice", "secret");
+        using var host = new HostRun(server);
+        var screen = host.Run(Login);
+        Assert.Contains("textName [Text]  Text \"alice\"", screen);
+        Assert.Contains("textMoney [Text, DigitSprite]  Text \"1000\"", screen);
+        Assert.Contains("ServerName [Text]  Text \"新手场\"", screen);
+        Assert.Contains("ServerName [Text]  Text \"高手场\"", screen);
+        Assert.True(server.Server.Accounts.ContainsKey("alice"));
+    }
+
+    [Fact]
+    public void WrongPassword_ShowsRefusal_ThenQuits()
+    {
+        using var server = new GameServerRun();
+        server.AddPlayer("alice", "other");
+        using var host = new HostRun(server);
+        var screen = host.Run(Login.Append("call ConfirmationBox.OnButtonOkClicked").Append("wait 1").ToArray());
+        Assert.Contains("用户名或密码错误", screen);
+        Assert.Contains("exit (Application.Quit)", screen);
+    }
+
+    [Fact]
+    public void StoppedServer_ShowsNetworkError_ThenQuits()
+    {
+        using var host = new HostRun();
+        var screen = host.Run(Login.Append("call ConfirmationBox.OnButtonOkClicked").Append("wait 1").ToArray());
+        Assert.Contains("ConfirmationBox", screen);
+        Assert.Contains("exit (Application.Quit)", screen);
+    }
+}
