@@ -376,6 +376,7 @@ public class Controller : MonoBehaviour, Chest.IMainGameInfo, ICreateAvatarListe
             roomComm = new RoomComm();
             roomComm.CommunicationEncoding = SysImport.getGB2312Encoding();
             dispatcher.clear(DispatchMessage.TChannel.chDefault);
+            Components.GameProp.PropController.CreateInstance().setDispatcher(dispatcher);
             roomComm.initComm(netClient, dispatcher, true, false);
             roomComm.initCommData(new RoomCommData(), commData);
         }

@@ -79,6 +79,7 @@ public class GameServerScene:MonoBehaviour,GameBase.IEntranceSceneBase,IEntrance
         {
             loginScene.CancelEvents.AddListener(this.DoCancelLoginEvent);
             loginScene.LoginEvents.AddListener(this.DoLoginEvent);
+            loginScene.RegisterEvents.AddListener(this.DoRegisterEvent);
         }
     }
 
@@ -108,7 +109,30 @@ public class GameServerScene:MonoBehaviour,GameBase.IEntranceSceneBase,IEntrance
 
     private void DoRegisterEvent(Components.Login.LoginScene scene)
     {
-        
+        Components.Register.NewRegisterScenes register = Components.Register.NewRegisterScenes.createRegister(GameBase.TOnlineGameInfos.instance().gameSign, GameBase.SysUtils.getUDID(), GameBase.ConfigBase.csRegisterUrl, GameBase.ConfigBase.csAgreementUrl, GameBase.ConfigBase.csFetchCodeUrl);
+        if (register != null)
+        {
+            this.RemoveLoginScene();
+            register.CancelEvents.AddListener(this.DoRegisterCancelEvent);
+            register.CompletionEvents.AddListener(this.DoRegisterCompletionEvent);
+        }
+    }
+
+    private void DoRegisterCancelEvent(Components.Register.NewRegisterScenes sender)
+    {
+        Components.Register.NewRegisterScenes.closeRegister(sender);
+        this.ShowLogin();
+    }
+
+    private void DoRegisterCompletionEvent(Components.Register.NewRegisterScenes sender, Components.Register.TRegAction action, Components.Register.TRegisterResult result)
+    {
+        this.DoRegisterCancelEvent(sender);
+        Components.Login.LoginScene loginScene = Components.Login.LoginScene.Instance;
+        loginScene.SetLoginInfo(result.userName, result.password);
+        if (action == Components.Register.TRegAction.raAutoLogin)
+        {
+            loginScene.OnLoginClicked();
+        }
     }
 
     public void updateAvatarInfos(GameBase.TCharacterBase chr, bool isCompletion)

@@ -94,7 +94,7 @@ public class RoomPlayerInfoSprite : MonoBehaviour {
 
         if (Character != null)
         {
-            if(!Character.isValid)
+            if(!Character.isValid || Character.sex != playerInfo.m_Sex)
             {
                 Character.createAvatar(playerInfo.m_Sex, playerInfo.m_Avatar);
             }

@@ -18,6 +18,8 @@ public class HallService
         session.On("<ch_Queue>", Queue);
         session.On("<ch_Living>", _ => { });
         session.On("<c_Delay>", _ => { });
+        _ = new ChestService(session);
+        _ = new PropService(server, session);
         foreach (var tag in new[] { "<cg_Da_Pai>", "<cg_Eat_Pai>", "<cg_Pen_Pai>", "<cg_Win_Pai>", "<cg_Null_Pai>" })
         {
             var t = tag;

@@ -2,9 +2,10 @@
 // --halls N (2), --pause-ms N (200), --action-ms N (15000), --hit-ms N (20000), --seed N (shuffle seed).
 // Web stand-in: --web-port N (8080, 0 = any free port), --dress-config FILE (WebDressConfigs.txt beside the program),
 // --dress-life-ms N (life of timed dresses/props bought or created from now on, to see them expire).
-// Console commands reach the connected hall players: error <text>, money <text>, guide <text>, accounts, quit;
+// Console commands reach the connected hall players: error <text>, money <text>, guide <text>, expire (their chest
+// tasks expire), accounts, quit; prop <name> (the player wears a wuxing prop);
 // at the tables: win (win offer on the next card), auto (auto-play for the player), replay (the next hand's opening
-// as a replay), grade (a grade change), greatwin [text] (a great-win notice), tables.
+// as a replay), drawn (the stock runs out at the next draw: 荒庄), grade (a grade change), greatwin [text] (a great-win notice), tables.
 using GameServer;
 
 int entrancePort = 3000, hallPort = 3100, hallCount = 2;
@@ -40,11 +41,17 @@ while ((line = Console.ReadLine()) != null)
             case "money": foreach (var s in server.HallSessions()) s.Send("<sh_NotEnough_Money>", text); break;
             case "guide": foreach (var s in server.HallSessions()) s.Send("<sh_Guide_Msg>", 2, text, ""); break;
             case "accounts":
-                foreach (var a in server.Accounts.Values) Console.WriteLine($"{a.Name} chip {a.Chip}");
+                foreach (var a in server.Accounts.Values) Console.WriteLine($"{a.Name} chip {a.Chip} money {a.Money}");
+                break;
+            case "expire": foreach (var s in server.HallSessions()) ChestService.Expire(s); break;
+            case "prop":
+                if (server.Accounts.TryGetValue(text, out var owner)) { PropService.Give(server, owner); Console.WriteLine($"{owner.Name} wears a wuxing prop"); }
+                else Console.WriteLine("prop <account name>");
                 break;
             case "win": foreach (var t in Table.All) t.WinOffer = true; break;
             case "auto": foreach (var t in Table.All) t.SetAutoPlay(true); break;
             case "replay": foreach (var t in Table.All) t.ReplayNext = true; break;
+            case "drawn": foreach (var t in Table.All) t.DrawnNext = true; break;
             case "grade": foreach (var t in Table.All) t.GradeChange(); break;
             case "greatwin": foreach (var t in Table.All) t.GreatWin(text); break;
             case "tables":
@@ -53,7 +60,7 @@ while ((line = Console.ReadLine()) != null)
             case "quit": server.Stop(); return;
             case "": break;
             default:
-                Console.WriteLine("commands: error <text>, money <text>, guide <text>, accounts, win, auto, replay, grade, " +
+                Console.WriteLine("commands: error <text>, money <text>, guide <text>, expire, prop <name>, accounts, win, auto, replay, drawn, grade, " +
                     "greatwin [text], tables, quit");
                 break;
         }

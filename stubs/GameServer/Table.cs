@@ -58,6 +58,8 @@ public class Table
     public volatile bool WinOffer;
     /// <summary>Console: the next hand's opening is sent as a replay between &lt;sg_Pai_Pu&gt; Start and End.</summary>
     public volatile bool ReplayNext;
+    /// <summary>Console: the stock runs out at the next draw (荒庄).</summary>
+    public volatile bool DrawnNext;
     public string LastWin = "";
 
     // the hand
@@ -93,18 +95,14 @@ public class Table
     public void Seat()
     {
         Send("<sh_Qiju_Join_Self>", Room, m_Player.Name, PlayerSeat, false);
-        Game("<sg_Qiju_Join>", Names[PlayerSeat], PlayerSeat, true);
-        for (int s = 0; s < 4; s++)
-        {
-            if (IsPlayer(s)) continue;
-            Game("<sg_Qiju_Join>", Names[s], s, true);
-        }
+        Joins();
         for (int s = 0; s < 4; s++)
         {
             if (IsPlayer(s))
             {
                 Send("<sh_UI>", Server.PlayerInfo(m_Player.Account));
                 Send("<sh_Avatar_Start>", Names[s]);
+                foreach (var row in AvatarRows.Of(m_Player.Account)) Send("<sh_Avatar_Item>", row);
                 Send("<sh_Avatar_End>", Names[s]);
                 continue;
             }
@@ -117,10 +115,25 @@ public class Table
         StartHand();
     }
 
-    /// <summary>&lt;cg_Qiju_Start&gt;: the player is ready; the computer seats are always ready.</summary>
+    /// <summary>Every seat's &lt;sg_Qiju_Join&gt;, the player's first (it clears the other seats): the client takes its
+    /// own seat and the room for the hand from it, and forgets them at each balance or 荒庄.</summary>
+    void Joins()
+    {
+        Game("<sg_Qiju_Join>", Names[PlayerSeat], PlayerSeat, true);
+        for (int s = 0; s < 4; s++)
+        {
+            if (IsPlayer(s)) continue;
+            Game("<sg_Qiju_Join>", Names[s], s, true);
+        }
+        PropService.SendInfo(m_Player, PlayerSeat);
+    }
+
+    /// <summary>&lt;cg_Qiju_Start&gt;: the player is ready; the computer seats are always ready. The seats are sent
+    /// again first (the client's table was restarted after the last hand).</summary>
     public void RequestStart()
     {
         if (Playing || Closed) return;
+        Joins();
         for (int s = 0; s < 4; s++) Game("<sg_Qiju_Start>", s);
         StartHand();
     }
@@ -130,7 +143,11 @@ public class Table
         Playing = true;
         _ = Task.Run(async () =>
         {
-            try { await PlayHandAsync(); }
+            try
+            {
+                await PlayHandAsync();
+                if (!Closed) { ChestService.HandPlayed(m_Player); PropService.HandPlayed(m_Player, PlayerSeat); }
+            }
             catch (OperationCanceledException) { }
             catch (Exception e) { Console.WriteLine($"table {Room}: {e}"); }
             finally { Playing = false; }
@@ -181,7 +198,6 @@ public class Table
         Game("<sg_QiJu_ID>", s_NextGame++);
         Game("<sg_Begin_Play>", m_Dealer, m_Dealer, ActionMs, HitMs);
         Send("<sh_PaiJu_SvMoney>", Tax);
-        for (int s = 0; s < 4; s++) Pay(s, -Tax);
         for (int i = 0; i < 4; i++)
         {
             int s = Next(m_Dealer, i);
@@ -221,7 +237,7 @@ public class Table
                 mustDiscard = false;
                 continue;
             }
-            if (m_Stock.Count == 0) { await DrawnGame(); return; }
+            if (m_Stock.Count == 0 || DrawnNext) { DrawnNext = false; await DrawnGame(); return; }
             int drawn = Draw(1)[0];
             Game("<sg_Hit_ActivePlayer>", seat);
             Game("<sg_Seize_Pai>", seat, drawn);
@@ -286,7 +302,15 @@ public class Table
         int mult = from.Length == 3 ? 1 : 3;
         foreach (var f in from) Pay(f, -money * mult);
         Pay(to, money * 3);
+        PayTax();
         Game("<sg_Table_HuXi>", to, string.Join(';', from), huXi, money, type);
+    }
+
+    /// <summary>The tax of &lt;sh_PaiJu_SvMoney&gt; is taken from every seat at each payment (the client's
+    /// RoomBalance and BalanceManager subtract it from every seat's change).</summary>
+    void PayTax()
+    {
+        for (int s = 0; s < 4; s++) Pay(s, -Tax);
     }
 
     void Pay(int seat, long money)
@@ -561,6 +585,7 @@ public class Table
         int mult = payers.Length == 3 ? 1 : 3;
         foreach (var p in payers) Pay(p, -money * mult);
         Pay(seat, money * 3);
+        PayTax();
         Game("<sg_Table_HuXi>", seat, string.Join(';', payers), huXi, money, 0);
         Game("<sg_Win_MoneyChange>", Enumerable.Range(0, 4).Select(s => (object)(m_Chips[s] - before[s])).ToArray());
         Game("<sg_ShengPais>", m_Stock.Select(c => (object)c).ToArray());

@@ -209,6 +209,8 @@ public class WebAccounts
             }
         }
         string message = available ? "该用户名可以注册" : wellFormed ? "该用户名已被注册" : "用户名须以字母开头，由4-16位字母、数字或下划线组成";
+        // the client shows only error.message, so the suggestions are named there too
+        if (list.Count > 0) message += "，可以使用：" + string.Join("、", list.Select(n => (string)n));
         call.Fail(available ? 0 : 1, message, new JsonObject { ["available"] = available, ["list"] = list });
     }
 

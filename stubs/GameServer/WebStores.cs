@@ -416,7 +416,7 @@ public class WebStores
         call.Ok(new JsonObject
         {
             ["result"] = false, ["productId"] = call.P(2),
-            ["message"] = known ? "本服务器不接受App Store付款" : "没有这个商品"
+            ["message"] = known ? "订单未支付：本服务器不接受App Store付款" : "没有这个商品"
         });
     }
 

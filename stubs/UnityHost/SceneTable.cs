@@ -71,6 +71,8 @@ namespace UnityHost
         /// form or signs in; RoomPlayerAvatar (static Instance) and AudioSourceMgr (FindObjectOfType) are awake before it.</summary>
         static SceneDef ServerScene()
         {
+            CharacterClips();
+            RegisterScreens.Prefab();
             var scene = new SceneDef("ServerScene",
                 PlayersAvatar(),
                 Audio(),
@@ -88,9 +90,10 @@ namespace UnityHost
             return scene;
         }
 
-        /// <summary>The hall and the table. One object holds GameRoomScene, GameModelScene, ChestScene, RoomInfo, ChatManager and
+        /// <summary>The hall and the table. One object holds GameRoomScene, GameModelScene, RoomInfo and
         /// GameHallScene, last of all so that GameHallScene.Awake (Controller.GameRoomSceneAwake) finds the other InstanceScenes
-        /// and an awake table.</summary>
+        /// and an awake table (the chat bubbles too: back from a balance it shows the great-win notice at once; the chest with
+        /// its hint bubble too: back from a hand it shows the task at once).</summary>
         static SceneDef GameRoomScene()
         {
             string[] seats = Seats(false);
@@ -127,15 +130,19 @@ namespace UnityHost
                     .List("roomBalances", seats.Select(s => new Node("RoomBalance_" + s, "GameModel.RoomBalance"))),
                 new Node("BtnStart", "UnityEngine.UI.Button"),
                 new Node("TuoGuanObj", "UnityEngine.UI.Button").Inactive(),
-                new Node("GameRoomScene", "GameRoomScene", "GameModel.GameModelScene", "Chest.ChestScene", "RoomInfo", "ChatManager", "GameHallScene")
-                    .List("UserBubbles", seats.Select(s => new Node("Bubble_" + s, "ChatBubble"))));
+                new Node("ChatManager", "ChatManager")
+                    .List("UserBubbles", seats.Select(s => new Node("Bubble_" + s, "ChatBubble"))),
+                new Node("ChestScene", "Chest.ChestScene"),
+                new Node("GameRoomScene", "GameRoomScene", "GameModel.GameModelScene", "RoomInfo", "GameHallScene"));
 
             // the card prefab (ScripCardSprite: a material per card number 0..20, the full and the half mesh) that the deal
-            // machine clones for the stock (with the marker of where a peng came from), and the capacities the card lists hold in the Inspector
+            // machine clones for the stock (with the marker of where a peng came from; the cards dealt into the own hand can be
+            // clicked and dragged until a kan or a discard turns that off), and the capacities the card lists hold in the Inspector
             scene.Prefab(Node.Prefab("ScripCard", "ScripCardSprite", "BumpDirection"))
                  .Wire("DealCardMachine", "DealCardMachine.DealCardObject", "@ScripCard")
                  .Default("ScripCardSprite.ScripMaterials", t => SceneDef.AssetList(t, Enumerable.Range(0, 21).Select(i => "Cards/Card" + i)))
                  .Default("ScripCardSprite.ScripMesh", t => SceneDef.AssetList(t, new[] { "Cards/FullMesh", "Cards/HalfMesh" }))
+                 .Default("ScripCardSprite.m_IsCanOperation", t => true)
                  .Default("BumpDirection.m_Postion", t => new List<Vector3> { new Vector3(-20f, 0f, 0f), new Vector3(0f, 20f, 0f), new Vector3(20f, 0f, 0f) })
                  .Default("CardListSprite.MaxCardCount", t => DeckSize)
                  .Default("ScripCardListSprite.MaxCardCount", t => FaceCount);
@@ -156,7 +163,7 @@ namespace UnityHost
             // the persistent listeners of the scene file
             scene.On("BtnStart", "Button.onClick", "GameRoomScene", "GameRoomScene.DoStartGameEvent")
                  .On("TuoGuanObj", "Button.onClick", "GameRoomScene", "GameRoomScene.OnCancleDelegate")
-                 .On("GameRoomScene", "ChatManager.ChatInputEndEvent", "GameRoomScene", "GameRoomScene.OnChat")
+                 .On("ChatManager", "ChatManager.ChatInputEndEvent", "GameRoomScene", "GameRoomScene.OnChat")
                  .On("OperationBar", "OperationBar.OperationEvent", "GameRoomScene", "GameModelScene.OnOperationBarEvent")
                  .On("OperationBar/BtnEat", "Button.onClick", "OperationBar", "OperationBar.OnButtonEatClick")
                  .On("OperationBar/BtnBump", "Button.onClick", "OperationBar", "OperationBar.OnButtonBumpClick")
@@ -175,6 +182,7 @@ namespace UnityHost
         /// before CreateAvatarScene.Awake uses them.</summary>
         static SceneDef CreateAvatarScene()
         {
+            CharacterClips();
             string[] categories = StaticStrings("TAvatarDefinitions", "MeshCategories") ?? new[] { "eye", "skin", "cloth", "hair" };
             var scene = new SceneDef("CreateAvatarScene",
                 new Node("CreateAvatarAudioSources", "Components.CreateAvatar.CreateAvatarAudioSources"),
@@ -227,6 +235,28 @@ namespace UnityHost
         {
             return new Node("PlayersAvatar", "RoomPlayerAvatar")
                 .List("PlayerCharacter", Seats(false).Select(s => new Node("Avatar_" + s, "CombineCharacter")));
+        }
+
+        static bool s_CharacterClips;
+
+        /// <summary>The clips the character prefabs (Resources "Elements/&lt;prefab&gt;/&lt;prefab&gt;", TCharacterCategories) hold: one per
+        /// name prefix that CharacterCfg, BaseCharacter and AvatarsAnimations sort them by; RoomPlayerAvatar asks for "FashionShow"
+        /// and "pass" by name.</summary>
+        static void CharacterClips()
+        {
+            if (s_CharacterClips)
+            {
+                return;
+            }
+            s_CharacterClips = true;
+            foreach (string prefab in new[] { "femaleGeneric", "maleGeneric" })
+            {
+                Animation animation = Resources.Load<GameObject>("Elements/" + prefab + "/" + prefab).GetComponent<Animation>();
+                foreach (string clip in new[] { "startPose", "idle", "FashionShow", "play", "pass", "win", "lose" })
+                {
+                    animation.AddClip(new AnimationClip { name = clip }, clip);
+                }
+            }
         }
 
         /// <summary>AudioSourceMgr with its clips: background 0 (server list) and 1 (room), and a laugh per TSex.</summary>
@@ -386,6 +416,11 @@ namespace UnityHost
         /// <summary>`add`: a new root GameObject with the component, given the scene's deserialisation defaults before it awakes.</summary>
         public static GameObject Place(Type type)
         {
+            GameObject screen = StoreScreens.Place(type) ?? PropScreens.Place(type);
+            if (screen != null)
+            {
+                return screen;
+            }
             var go = new GameObject(type.Name);
             UnityRuntime.AddSceneComponent(go, type);
             return go;

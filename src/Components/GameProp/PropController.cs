@@ -101,6 +101,9 @@ namespace Components.GameProp
 			{
 				var asset = Resources.Load(GamePropPrefab) as GameObject;
 				var go = GameObject.Instantiate(asset, Vector3.zero, Quaternion.identity) as GameObject;
+				// Lives as long as the hall/room connection: a trip to the balance scene must not drop
+				// its handlers.
+				GameObject.DontDestroyOnLoad(go);
 				g_Controller = go.GetComponent<PropController>();
 			}
 

@@ -556,7 +556,6 @@ namespace Generic.Store
 
 		public void UpdateOwnInfo(TProp<TOwnAttribute> newProp)
 		{
-			this.removeSellProp(newProp);
 			TStoreOwnProp ownProp = new TStoreOwnProp();
 			int index = this.indexOfRes(newProp.attribute.res, this.m_PropData);
 			if (index >= 0)
@@ -572,6 +571,7 @@ namespace Generic.Store
 				ownProp.setOwnInfo(newProp);
 				this.m_PropData.Add(ownProp);
 			}
+			this.removeSellProp(newProp);
 			this.m_isChanged = true;
 		}
 

@@ -344,7 +344,7 @@ namespace Generic.Store
         /// </summary>
         public void BuyProduct(string purchaseType, string productIdentifer)
         {
-            
+            doVerifyBuyPermission(productIdentifer);
         }
         /// <summary>
         /// 校验当前账户是否购买过内购
