@@ -47,10 +47,15 @@ public class HallService
         m_Session.Send("<sh_Init_Finish>");
     }
 
+    /// <summary>--queue-ms N: how long a player waits in the queue before the seat (0: seated at once).</summary>
+    public static int QueueMs;
+    bool m_Queued;
+
     /// <summary>&lt;ch_Queue&gt; 1 seats the player at a new table (or readies it at its table); 0 leaves the queue.</summary>
     void Queue(List<string> f)
     {
         bool queued = f.ElementAtOrDefault(0) == "1";
+        m_Queued = queued;
         m_Session.Send("<sh_Queue_Self>", queued);
         if (!queued || m_Session.Account == null) return;
         if (m_Table != null && !m_Table.Closed)
@@ -58,6 +63,20 @@ public class HallService
             m_Table.RequestStart();
             return;
         }
+        if (QueueMs <= 0)
+        {
+            Seat();
+            return;
+        }
+        _ = Task.Delay(QueueMs).ContinueWith(_ =>
+        {
+            lock (Server.StateLock)
+                if (m_Queued && m_Table == null && !m_Session.Closed) Seat();
+        });
+    }
+
+    void Seat()
+    {
         m_Table = new Table(m_Session, m_Hall);
         m_Table.Seat();
     }

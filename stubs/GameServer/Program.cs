@@ -1,5 +1,6 @@
 // Stand-in of the game's servers: console program. Options: --entrance-port N (3000), --hall-port N (3100),
-// --halls N (2), --pause-ms N (200), --action-ms N (15000), --hit-ms N (20000), --seed N (shuffle seed).
+// --halls N (2), --pause-ms N (200), --action-ms N (15000), --hit-ms N (20000), --seed N (shuffle seed),
+// --queue-ms N (0: how long a player waits in the hall's queue before the seat; leaving the queue then keeps it unseated).
 // Web stand-in: --web-port N (8080, 0 = any free port), --dress-config FILE (WebDressConfigs.txt beside the program),
 // --dress-life-ms N (life of timed dresses/props bought or created from now on, to see them expire).
 // Console commands reach the connected hall players: error <text>, money <text>, guide <text>, expire (their chest
@@ -23,6 +24,7 @@ for (int i = 0; i + 1 < args.Length; i += 2)
     else if (args[i] == "--web-port") webPort = int.Parse(args[i + 1]);
     else if (args[i] == "--dress-config") dressConfig = args[i + 1];
     else if (args[i] == "--dress-life-ms") WebDressConfig.LifeOverrideMs = long.Parse(args[i + 1]);
+    else if (args[i] == "--queue-ms") HallService.QueueMs = int.Parse(args[i + 1]);
 }
 var server = new Server { WebPortSetting = webPort, DressConfigPath = dressConfig };
 server.Start(entrancePort, hallPort, hallCount);

@@ -27,6 +27,7 @@ public class PropService
 
     readonly Server m_Server;
     readonly Session m_Session;
+    int m_Seat;
 
     public PropService(Server server, Session session)
     {
@@ -81,6 +82,7 @@ public class PropService
             if (s.Account == null || !s_Services.TryGetValue(s, out var service)) return;
             var (item, offer, state) = Of(service.m_Server, s.Account);
             if (item == null) return;
+            service.m_Seat = seat;
             s.Send("<s_equiped_prop_info>", seat, new JsonObject
             {
                 ["id"] = item.Id, ["res"] = item.Res, ["name"] = offer.Name, ["desc"] = offer.Desc, ["level"] = state.Level,
@@ -104,6 +106,7 @@ public class PropService
         var (succ, msg) = action(m_Session.Account, offer, state);
         SendRequirement(m_Session, state);
         m_Session.Send(answer, 0, new JsonObject { ["succ"] = succ, ["msg"] = msg, ["id"] = item.Id, ["statusInfo"] = Status(item.Id, state) }.ToJsonString());
+        if (succ && action == Upgrade) SendInfo(m_Session, m_Seat);     // the new level
     }
 
     static (bool, string) Launch(Account a, WebStores.PropOffer offer, PropState s)

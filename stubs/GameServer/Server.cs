@@ -11,7 +11,7 @@ public class Account
     public string Name;
     public string PasswordMd5;      // md5hex32(lower(password)), as the client sends it
     public long Chip = Server.NewPlayerChip;
-    public int Sex = 1;
+    public int Sex = 1;             // the dress config's coding: 1 男, 2 女
     public ulong CurExp;
     public ulong UpgradeExp = 100;
     public int Grade = 1;
@@ -107,10 +107,10 @@ public class Server
     public static string Md5Hex(string text) =>
         Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text)));
 
-    /// <summary>The player-info layout shared by &lt;sh_Player_Info&gt; and &lt;sh_UI&gt; (tag + 14 fields).</summary>
+    /// <summary>Sex goes as the client's TSex (0 女, 1 男). The player-info layout shared by &lt;sh_Player_Info&gt; and &lt;sh_UI&gt; (tag + 14 fields).</summary>
     public static object[] PlayerInfo(Account a) => new object[]
     {
-        a.Name, a.Chip, a.Sex, "", "", "", "", "", a.CurExp, a.UpgradeExp, a.Grade, "", a.RegionId, a.RegionName
+        a.Name, a.Chip, a.Sex == 2 ? 0 : 1, "", "", "", "", "", a.CurExp, a.UpgradeExp, a.Grade, "", a.RegionId, a.RegionName
     };
 
     /// <summary>Every hall session (console commands reach the connected players).</summary>

@@ -39,6 +39,9 @@ public class WebAccounts
         "三、游戏内的筹码、悟性和道具仅限游戏内使用，不可兑换为现金。\n" +
         "四、请文明游戏，不得利用游戏从事违法活动。\n";
 
+    /// <summary>The code every new captcha gets (tests type it); null: a random one, printed on the console.</summary>
+    public string CaptchaCode;
+
     readonly Server m_Server;
     readonly Dictionary<string, SsoToken> m_Tokens = new();
     readonly Dictionary<string, Captcha> m_Captchas = new();
@@ -247,7 +250,7 @@ public class WebAccounts
     void MustWithVercode(WebCall call)
     {
         var t = NewToken(call);
-        var captcha = new Captcha { Key = NewId(8), Token = t.Token, Code = RandomNumberGenerator.GetInt32(0, 10000).ToString("D4") };
+        var captcha = new Captcha { Key = NewId(8), Token = t.Token, Code = CaptchaCode ?? RandomNumberGenerator.GetInt32(0, 10000).ToString("D4") };
         m_Captchas[captcha.Key] = captcha;
         t.CaptchaKey = captcha.Key;
         Server.Log($"captcha {captcha.Key}: {captcha.Code}");
@@ -287,12 +290,13 @@ public class WebAccounts
         var account = new Account { Name = name, PasswordMd5 = pwdMd5 };
         if (overSea)
         {
-            if (call.P(3) != "43" || !int.TryParse(call.P(2), out var sex) || sex < 1 || sex > 2)
+            // sex is the client's TSex (0 女, 1 男); accounts keep the dress config's (1 男, 2 女)
+            if (call.P(3) != "43" || !int.TryParse(call.P(2), out var sex) || sex < 0 || sex > 1)
             {
                 call.Fail(4, "资料不完整");
                 return;
             }
-            account.Sex = sex;
+            account.Sex = sex == 1 ? 1 : 2;
             account.RegionId = call.P(3);
         }
         else

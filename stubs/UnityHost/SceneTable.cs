@@ -105,19 +105,19 @@ namespace UnityHost
                 : new Node(s, "RoomPlayer"));
 
             var scene = new SceneDef("GameRoomScene",
+                new Node("Main Camera", "UnityEngine.Camera"),     // Camera.main: the peek at the own hidden groups (CardListShower)
                 PlayersAvatar(),
                 Audio(),
                 new Node("ToolBar", "RoomToolBar"),
                 new Node("RoomPlayerInfoMgr", "RoomPlayerInfoManager")
                     .List("PlayerInfos", seats.Select(s => InfoSprite(s))),
-                new Node("RoomPlayerMgr", "RoomPlayerManager")
+                new Node("RoomPlayerMgr", "RoomPlayerManager", "DealCardMachine")
                     .List("Players", players)
                     .List("OutCardEffectParent", seats.Select(s => new Node("OutCardEffect_" + s)))
                     .Assets("OutCardPrefabs", EnumNames("SwaneeActionType", 7).Select(a => "OutCardEffect_" + a))
                     .Strings("HuaYangTitle", HuaYangTitles())
                     .Add(new Node("WinnerHandCardRoot", "ScripCardListSprite"),
                          new Node("WinCardTitle", "WinCardTitle", "UnityEngine.Animator")),
-                new Node("DealCardMachine", "DealCardMachine"),
                 new Node("OperationBar", "OperationBar", "UnityEngine.Animator"),
                 new Node("EatMatchPop", "EatMatchPopupManager").Add(
                     new Node("EatPopup", "EatMatchPopup"),
@@ -139,7 +139,7 @@ namespace UnityHost
             // machine clones for the stock (with the marker of where a peng came from; the cards dealt into the own hand can be
             // clicked and dragged until a kan or a discard turns that off), and the capacities the card lists hold in the Inspector
             scene.Prefab(Node.Prefab("ScripCard", "ScripCardSprite", "BumpDirection"))
-                 .Wire("DealCardMachine", "DealCardMachine.DealCardObject", "@ScripCard")
+                 .Wire("RoomPlayerMgr", "DealCardMachine.DealCardObject", "@ScripCard")
                  .Default("ScripCardSprite.ScripMaterials", t => SceneDef.AssetList(t, Enumerable.Range(0, 21).Select(i => "Cards/Card" + i)))
                  .Default("ScripCardSprite.ScripMesh", t => SceneDef.AssetList(t, new[] { "Cards/FullMesh", "Cards/HalfMesh" }))
                  .Default("ScripCardSprite.m_IsCanOperation", t => true)
@@ -156,7 +156,10 @@ namespace UnityHost
                  .Default("GameModel.RoomBalance.textLoserColor", t => new List<Color> { Color.white, Color.gray })
                  .Default("UnityEngine.MeshRenderer.sharedMaterials", t => SceneDef.AssetList(t, new[] { "Materials/Default" }));
 
+            // the deal machine sits on the table's object with the seats (Test.cs takes both from one object)
             scene.Wire("GameOverLayer", "GameOverLayer.PlayerManager", "RoomPlayerMgr")
+                 .Wire("GameOverLayer", "GameOverLayer.DealCardMachine", "RoomPlayerMgr")
+                 .Wire("GameRoomScene", "GameModelScene.m_DealCardMachine", "RoomPlayerMgr")
                  .Wire("RoomBalanceManager", "RoomBalanceManager.roomPlayerInfoManager", "RoomPlayerInfoMgr")
                  .Wire("GameRoomScene", "GameHallScene.SelfPlayerInfo", "RoomPlayerInfoMgr/" + bottom);
 
@@ -372,6 +375,7 @@ namespace UnityHost
             {
             }
             assemblies.Add(typeof(GameObject).Assembly);
+            assemblies.Add(typeof(SceneTable).Assembly);
             foreach (Assembly a in assemblies)
             {
                 Type t = a.GetType(name, false);
@@ -416,7 +420,7 @@ namespace UnityHost
         /// <summary>`add`: a new root GameObject with the component, given the scene's deserialisation defaults before it awakes.</summary>
         public static GameObject Place(Type type)
         {
-            GameObject screen = StoreScreens.Place(type) ?? PropScreens.Place(type);
+            GameObject screen = StoreScreens.Place(type) ?? PropScreens.Place(type) ?? ScreenRecipes.Place(type);
             if (screen != null)
             {
                 return screen;

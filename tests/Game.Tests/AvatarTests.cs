@@ -100,11 +100,16 @@ public class AvatarTests
         var pages = screen.Split("> show");
         Assert.Contains("PlayersAvatar/Avatar_stBottom/maleGeneric [Animation, CharacterCfg, SkinnedMeshRenderer]", pages[1]);
         Assert.Contains("Animation maleGeneric: cross-fade to idle", pages[1]);
-        // the computer seats (电脑1..3 at seats 1..3; the stand-in makes the odd ones male) in the hall's seat panels
-        Assert.Contains("RoomPlayerInfoMgr/stRight/Character/maleGeneric [", pages[2]);
-        Assert.Contains("RoomPlayerInfoMgr/stTop/Character/femaleGeneric [", pages[2]);
-        Assert.Contains("RoomPlayerInfoMgr/stLeft/Character/maleGeneric [", pages[2]);
-        Assert.Contains("PlayersAvatar/Avatar_stTop/femaleGeneric [", pages[2]);
-        Assert.Contains("Animation femaleGeneric: queue idle", pages[2]);
+        // the computer seats: each seat panel wears the same character as the seat's avatar, though the panel was first
+        // made at the join, from reset (female) data, and a male seat then needs it made again
+        var lines = pages[2].Split('\n');
+        var prefabs = new[] { "stLeft", "stTop", "stRight" }.Select(seat =>
+        {
+            var prefab = lines.Single(l => l.StartsWith($"PlayersAvatar/Avatar_{seat}/")).Split('/')[2].Split(' ')[0];
+            Assert.Contains($"RoomPlayerInfoMgr/{seat}/Character/{prefab} [", pages[2]);
+            return prefab;
+        }).ToList();
+        Assert.Contains("maleGeneric", prefabs);
+        Assert.Contains("Animation maleGeneric: queue idle", pages[2]);
     }
 }

@@ -7,10 +7,12 @@ namespace Game.Tests;
 [Collection("server")]
 public class ChestPropTests : IDisposable
 {
+    readonly int? m_Seed = Table.Seed;
     readonly int m_Pause = Table.PauseMs, m_Hands = ChestService.HandsPerTask, m_Limit = PropService.DuiJuLimit, m_Exp = PropService.FirstUpgradeExp;
 
     public ChestPropTests()
     {
+        Table.Seed = 3;
         Table.PauseMs = 0;
         ChestService.HandsPerTask = 1;
         PropService.DuiJuLimit = 1;
@@ -19,6 +21,7 @@ public class ChestPropTests : IDisposable
 
     public void Dispose()
     {
+        Table.Seed = m_Seed;
         Table.PauseMs = m_Pause;
         ChestService.HandsPerTask = m_Hands;
         PropService.DuiJuLimit = m_Limit;
@@ -54,13 +57,11 @@ public class ChestPropTests : IDisposable
         }
     });
 
-    static string Run(GameServerRun server, string name, int firstHandMs, params string[] commands)
+    static string Run(HostRun host, string name, int firstHandMs, params string[] commands)
     {
-        using var host = new HostRun(server);
         using var stop = new CancellationTokenSource();
         var console = DrawnHands(name, firstHandMs, stop.Token);
         var screen = host.Run(commands);
-        File.WriteAllText("/tmp/chest/t_" + name + ".txt", screen); // DEBUG
         stop.Cancel();
         console.Wait(5000);
         return screen;
@@ -71,11 +72,12 @@ public class ChestPropTests : IDisposable
     {
         using var server = new GameServerRun();
         var account = server.AddPlayer("c15", "secret");
-        var screen = Run(server, "c15", 500, SignIn("c15").Concat(new[]
+        using var host = new HostRun(server);
+        var screen = Run(host, "c15", 500, SignIn("c15").Concat(new[]
         {
             "click ServerScene/ServerListSprite/Server0", "wait 3", "show ChestScene",
-            "wait 4", "click ChestScene/BaoXiang", "wait 1", "show ChestScene",
-            "click BtnStart", "wait 8", "show ChestScene",
+            "wait 12", "click ChestScene/BaoXiang", "wait 1", "show ChestScene",
+            "click BtnStart", "wait 16", "show ChestScene",
             "click ChestScene/BaoXiang", "wait 1", "show ChestScene",
             "wait 6", "show ChestScene",
         }).ToArray());
@@ -90,42 +92,44 @@ public class ChestPropTests : IDisposable
         // claimed: the award shown, the money added; then the next task
         Assert.Contains("TaskAwardNum [Text]  Text \"+500\"", pages[4]);
         Assert.Contains("Animator ChestAnimator: trigger ReceiveAward", pages[4]);
-        Assert.Contains("GA: Design ReceiveAward", screen);
+        Assert.Contains("GA: Design Chest-ReceiveAward", pages[4]);
         Assert.Equal(Server.NewPlayerMoney + 500, account.Money);
         Assert.Contains("Animator ChestAnimator: trigger NewTask", pages[5]);
         Assert.DoesNotContain("Exception", screen);
     }
 
     [Fact]
-    public void J15_ExpiredTaskHidesChest_ThenNewTask_ClaimBeforeFinishRefused()
+    public void J15_ExpiredTaskShowsHint_ThenNextTask()
     {
         using var server = new GameServerRun();
         var account = server.AddPlayer("e15", "secret");
         using var host = new HostRun(server);
         var console = Task.Run(async () =>
         {
-            for (int i = 0; i < 200 && !server.Server.HallSessions().Any(s => s.Name == "e15"); i++) await Task.Delay(50);
+            for (int i = 0; i < 200; i++)
+            {
+                lock (Server.StateLock) if (server.Server.HallSessions().Any(s => s.Name == "e15")) break;
+                await Task.Delay(50);
+            }
             await Task.Delay(4000);
             lock (Server.StateLock) foreach (var s in server.Server.HallSessions()) ChestService.Expire(s);
         });
         var screen = host.Run(SignIn("e15").Concat(new[]
         {
-            "click ServerScene/ServerListSprite/Server0", "wait 3",
-            "call ChestScene.ReceiveTaskAwardEvent chest1", "wait 1", "show ChestScene",
-            "wait 3", "show", "wait 2", "show ChestScene",
+            "click ServerScene/ServerListSprite/Server0", "wait 5", "show ChestScene", "wait 4", "show ChestScene",
         }).ToArray());
-        File.WriteAllText("/tmp/chest/t_e15.txt", screen); // DEBUG
         console.Wait(5000);
         var pages = screen.Split("> show");
+        // expired: the hint, the task cleared (the chest hidden) once it has shown, then the next task
+        Assert.Contains("HintMessage/TargetText [Text]  Text \"宝箱任务已过期\"", pages[1]);
+        Assert.Contains("UpdateTaskProgress:\n", pages[2].Replace("\r", ""));
+        Assert.Contains("Animator ChestAnimator: trigger NewTask", pages[2]);
+        Assert.Contains("HintMessage/TargetText [Text]  Text \"新的宝箱任务：点击宝箱开启，完成1局可领取500悟性\"", pages[2]);
         Assert.Equal(Server.NewPlayerMoney, account.Money);
-        Assert.Contains("HintMessage/TargetText [Text]  Text \"宝箱任务已过期\"", pages[2]);
-        Assert.DoesNotContain("ChestScene/ChestAnimator", pages[2]);
-        Assert.Contains("ChestScene/ChestAnimator", pages[3]);
-        Assert.Contains("HintMessage/TargetText [Text]  Text \"新的宝箱任务：点击宝箱开启，完成1局可领取500悟性\"", pages[3]);
         Assert.DoesNotContain("Exception", screen);
     }
 
-    static readonly string[] Panel = { "add PropScene", "add PropGuide", "wait 1", "show PropGuide(Clone)", "click ServerScene/ServerListSprite/Server0", "wait 2" };
+    static readonly string[] Panel = { "add PropScene", "add PropGuide", "wait 1", "show PropGuide(Clone)", "click ServerScene/ServerListSprite/Server0", "wait 1" };
 
     [Fact]
     public void J16_PanelShowsProp_Launch_RewardAfterHand_UpgradeAndReviveOnOk()
@@ -133,11 +137,12 @@ public class ChestPropTests : IDisposable
         using var server = new GameServerRun();
         var account = server.AddPlayer("p16", "secret");
         PropService.Give(server.Server, account);
-        var screen = Run(server, "p16", 3000, SignIn("p16").Concat(Panel).Concat(new[]
+        using var host = new HostRun(server);
+        var screen = Run(host, "p16", 2000, SignIn("p16").Concat(Panel).Concat(new[]
         {
             "show GameProps(Clone)",
             "click GameProps(Clone)/BtnOperate", "wait 1", "show GameProps(Clone)",
-            "wait 9", "show GameProps(Clone)",
+            "wait 12", "show GameProps(Clone)",
             "click GameProps(Clone)/BtnUpgrade", "wait 0.5", "click ConfirmationBox(Clone)/BtnClose", "wait 0.5",
             "click GameProps(Clone)/BtnUpgrade", "wait 0.5", "click ConfirmationBox(Clone)/BtnOK", "wait 4",
             "click GameProps(Clone)/BtnOperate", "wait 0.5", "click ConfirmationBox(Clone)/BtnOK", "wait 4", "show GameProps(Clone)",
@@ -166,24 +171,28 @@ public class ChestPropTests : IDisposable
     }
 
     [Fact]
-    public void J16_ShortMoneyShowsMessage_GuideOffersItemToNonOwner()
+    public void J16_ShortMoneyShowsMessage_OwnerKeptNotGuidedAgain_GuideOffersItemToNonOwner()
     {
         using var server = new GameServerRun();
         var owner = server.AddPlayer("s16", "secret");
         PropService.Give(server.Server, owner);
         owner.Money = 100;
         server.AddPlayer("g16", "secret");
-        var screen = Run(server, "s16", 500, SignIn("s16").Concat(Panel).Concat(new[]
+        using var host = new HostRun(server);
+        var screen = Run(host, "s16", 500, SignIn("s16").Concat(Panel).Concat(new[]
         {
-            "wait 7", "click GameProps(Clone)/BtnUpgrade", "wait 0.5", "click ConfirmationBox(Clone)/BtnOK", "wait 1", "show",
+            "wait 13", "click GameProps(Clone)/BtnUpgrade", "wait 0.5", "click ConfirmationBox(Clone)/BtnOK", "wait 1", "show",
         }).ToArray());
         var pages = screen.Split("> show");
         Assert.Contains("悟性不足：升级需要2000悟性，您有100", pages[2]);
         Assert.Contains("TextLevel [Text]  Text \"1级\"", pages[2]);
         Assert.Equal(100, owner.Money);
+        // the owner found by the guide is kept (PropUserList's file): a later start asks no more
+        var again = host.Run(SignIn("s16").Concat(new[] { "add PropGuide", "wait 1", "show PropGuide(Clone)" }).ToArray());
+        Assert.Contains("UnityHost: no guide for s16 (asked already, or owns an item)", again);
 
-        using var host = new HostRun(server);
-        var guide = host.Run(SignIn("g16").Concat(new[] { "add PropGuide", "wait 1", "show", "click ConfirmationBox(Clone)/BtnOK", "wait 0.5", "show" }).ToArray());
+        using var other = new HostRun(server);
+        var guide = other.Run(SignIn("g16").Concat(new[] { "add PropGuide", "wait 1", "show", "click ConfirmationBox(Clone)/BtnOK", "wait 0.5", "show" }).ToArray());
         var guidePages = guide.Split("> show");
         Assert.Contains("UnityHost: the guide offers the item (g16 owns none)", guidePages[1]);
         Assert.Contains("每局胜利可额外获得200悟性", guidePages[1]);

@@ -2,14 +2,18 @@ namespace Game.Tests;
 
 /// <summary>J5 hall, J11 toolbar, J19 log and analytics.</summary>
 [Collection("server")]
-public class HallTests
+public class HallTests : IDisposable
 {
+    // the hall keeps a player this long in its queue before the seat (the stand-in's --queue-ms)
+    public HallTests() => GameServer.HallService.QueueMs = 4000;
+
+    public void Dispose() => GameServer.HallService.QueueMs = 0;
+
     static readonly string[] EnterHall = { "click ServerScene/ServerListSprite/Server0", "wait 1.5", "show" };
     static readonly string[] BoxOk = { "click ConfirmationBox(Clone)/BtnOK", "wait 2", "show" };
 
-    /// <summary>As the stand-in's console commands do: each message goes to the next hall sign-in, as soon as it is made
-    /// (so it is handled in the hall); holding the server for holdMs keeps the player queueing that long, unseated.</summary>
-    static Task PushOnHallSignIns(GameServerRun server, int holdMs, params object[][] messages) => Task.Run(() =>
+    /// <summary>As the stand-in's console commands do: each message goes to the next hall sign-in, as soon as it is made.</summary>
+    static Task PushOnHallSignIns(GameServerRun server, params object[][] messages) => Task.Run(() =>
     {
         var seen = new HashSet<GameServer.Session>();
         foreach (var message in messages)
@@ -21,7 +25,6 @@ public class HallTests
                     var session = server.Server.HallSessions().FirstOrDefault(seen.Add);
                     if (session == null) continue;
                     session.Send((string)message[0], message.Skip(1).ToArray());
-                    Thread.Sleep(holdMs);
                     break;
                 }
             }
@@ -29,42 +32,54 @@ public class HallTests
     });
 
     [Fact]
-    public void Hall_InfoPanel_ServerErrorBox_BackToServerSceneSignedInAgain()
+    public void Hall_InfoPanel_QueueCancelAndAgain_ThenSeated()
     {
         using var server = new GameServerRun();
         server.AddPlayer("alice", "secret");
-        var push = PushOnHallSignIns(server, 0, new object[] { "<s_Error>", "服务器维护中" });
         using var host = new HostRun(server);
-        var screen = host.Run(SignInTests.Login.Concat(EnterHall).Concat(BoxOk).ToArray());
-        push.Wait();
+        var screen = host.Run(SignInTests.Login.Concat(EnterHall).Concat(new[]
+        {
+            "call QueueSprite.OnButtonCancelClicked", "wait 0.5", "show",
+            "click BtnStart", "wait 0.5", "show QueueSprite(Clone)",
+            "wait 4.5", "show RoomPlayerInfoMgr/stTop/textName",
+        }).ToArray());
         var pages = screen.Split("> show");
-        Assert.Contains("GameRoomScene/ServerInfo [Text]  Text \"新手场  1", pages[2]);
+        Assert.Contains("GameRoomScene/ServerInfo [Text]  Text \"新手场  1  001\"", pages[2]);
         Assert.Contains("RoomPlayerInfoMgr/stBottom/textName [Text]  Text \"alice\"", pages[2]);
-        Assert.Contains("ConfirmationBox(Clone)/TextMessage [Text]  Text \"服务器维护中\"", pages[2]);
         Assert.Contains("GA: Design SignIn:新手场", pages[2]);
-        Assert.Contains("ServerScene [GameServerScene", pages[3]);
-        Assert.DoesNotContain("Login(Clone)", pages[3]);
-        Assert.Contains("ServerScene/PlayerInfoSprite/textName [Text]  Text \"alice\"", pages[3]);
-        Assert.Contains("Server0/ServerName [Text]  Text \"新手场\"", pages[3]);
+        Assert.Contains("QueueSprite(Clone) [QueueSprite]", pages[2]);
+        Assert.DoesNotContain("BtnStart [Button]", pages[2]);
+        Assert.DoesNotContain("QueueSprite(Clone)", pages[3]);
+        Assert.Contains("BtnStart [Button]", pages[3]);
+        Assert.Contains("QueueSprite(Clone) [QueueSprite]", pages[4]);
+        Assert.Contains("Text \"电脑2\"", pages[5]);
     }
 
     [Fact]
-    public void NotEnoughMoney_AndRechargeGuide_BoxThenBackToServerScene()
+    public void HallErrors_ServerError_NotEnoughMoney_RechargeGuide_BoxThenServerSceneSignedInAgain()
     {
         using var server = new GameServerRun();
         server.AddPlayer("alice", "secret");
-        var push = PushOnHallSignIns(server, 2500,
+        var push = PushOnHallSignIns(server,
+            new object[] { "<s_Error>", "服务器维护中" },
             new object[] { "<sh_NotEnough_Money>", "悟性值不足" },
             new object[] { "<sh_Guide_Msg>", 2, "请先充值", "" });
         using var host = new HostRun(server);
-        var screen = host.Run(SignInTests.Login.Concat(EnterHall).Concat(BoxOk).Concat(EnterHall).Concat(BoxOk).ToArray());
+        var screen = host.Run(SignInTests.Login.Concat(EnterHall).Concat(BoxOk).Concat(EnterHall).Concat(BoxOk)
+            .Concat(EnterHall).Concat(BoxOk).ToArray());
         push.Wait();
         var pages = screen.Split("> show");
-        Assert.Contains("Text \"悟性值不足\"", pages[2]);
-        Assert.Contains("ServerScene [GameServerScene", pages[3]);
-        Assert.Contains("Text \"请先充值\"", pages[4]);
-        Assert.Contains("ServerScene [GameServerScene", pages[5]);
-        Assert.DoesNotContain("ConfirmationBox", pages[5]);
+        Assert.Contains("ConfirmationBox(Clone)/TextMessage [Text]  Text \"服务器维护中\"", pages[2]);
+        Assert.Contains("Text \"悟性值不足\"", pages[4]);
+        Assert.Contains("Text \"请先充值\"", pages[6]);
+        foreach (var back in new[] { pages[3], pages[5], pages[7] })
+        {
+            Assert.Contains("ServerScene [GameServerScene", back);
+            Assert.DoesNotContain("Login(Clone)", back);
+            Assert.DoesNotContain("ConfirmationBox", back);
+            Assert.Contains("ServerScene/PlayerInfoSprite/textName [Text]  Text \"alice\"", back);
+        }
+        Assert.Empty(server.Server.HallSessions());
     }
 
     [Fact]

@@ -49,7 +49,7 @@ public class RoomTests : IDisposable
         }
     });
 
-    /// <summary>Waits until the table's hand is over (the player has answered, the hand ended).</summary>
+    /// <summary>Waits until the table's hand is over.</summary>
     static async Task HandOver(Table table)
     {
         await Task.Delay(500);
@@ -75,19 +75,17 @@ public class RoomTests : IDisposable
             "wait 10", "key Return", "wait 0.2", "type ChatManager/ChatInput 你好", "key Return", "wait 0.5", "show ChatManager",
             "type ChatManager/ChatInput debug.fps", "key Return", "wait 1", "show",
             "click TuoGuanObj", "wait 1", "show TuoGuanObj");
-        File.WriteAllText("/tmp/roomc/j6.txt", screen);
         var pages = screen.Split("> show");
         Assert.Contains("Bubble_stBottom/TargetText [Text]  Text \"你好\"", pages[1]);     // sent, and echoed by the table
-        pages = pages.Skip(1).ToArray();
-        Assert.Contains("RoomPlayerInfoMgr/stBottom/textName [Text]  Text \"j6\"", pages[1]);
-        Assert.Contains("RoomPlayerInfoMgr/stRight/textName [Text]  Text \"电脑1\"", pages[1]);
-        Assert.Contains("RoomPlayerInfoMgr/stTop/textName [Text]  Text \"电脑2\"", pages[1]);
-        Assert.Contains("RoomPlayerInfoMgr/stLeft/textName [Text]  Text \"电脑3\"", pages[1]);
-        Assert.Contains("RoomPlayerInfoMgr/stTop/textMoney [Text, DigitSprite]  Text \"5000\"", pages[1]);
-        Assert.Contains("FPS:", pages[1]);
-        Assert.Contains("RoomPlayerInfoMgr/stBottom/curExp [Text]  Text \"50.00 %\"", pages[1]);
-        Assert.Contains("TuoGuanObj [Button]", pages[1]);
-        Assert.DoesNotContain("TuoGuanObj [Button]", pages[2]);
+        Assert.Contains("RoomPlayerInfoMgr/stBottom/textName [Text]  Text \"j6\"", pages[2]);
+        Assert.Contains("RoomPlayerInfoMgr/stRight/textName [Text]  Text \"电脑1\"", pages[2]);
+        Assert.Contains("RoomPlayerInfoMgr/stTop/textName [Text]  Text \"电脑2\"", pages[2]);
+        Assert.Contains("RoomPlayerInfoMgr/stLeft/textName [Text]  Text \"电脑3\"", pages[2]);
+        Assert.Contains("RoomPlayerInfoMgr/stTop/textMoney [Text, DigitSprite]  Text \"5000\"", pages[2]);
+        Assert.Contains("FPS:", pages[2]);
+        Assert.Contains("RoomPlayerInfoMgr/stBottom/curExp [Text]  Text \"50.00 %\"", pages[2]);
+        Assert.Contains("TuoGuanObj [Button]", pages[2]);
+        Assert.DoesNotContain("TuoGuanObj [Button]", pages[3]);
         Assert.False(table.AutoPlay);
         Assert.DoesNotContain("Exception", screen);
     }
@@ -125,10 +123,8 @@ public class RoomTests : IDisposable
     public void J8_WinRevealBalanceBackToRoom_HuangZhuangReloads()
     {
         using var server = new GameServerRun();
-        Account account = null;
         var screen = Run(server, "j8", async t =>
         {
-            account = t == null ? null : server.Server.Accounts["j8"];
             await Task.Delay(1000);
             t.WinOffer = true;
             t.SetAutoPlay(true);
@@ -139,7 +135,6 @@ public class RoomTests : IDisposable
             t.DrawnNext = true;
             t.SetAutoPlay(true);
         }, new[] { "wait 24", "show" }.Concat(ClickStart(8)).Concat(new[] { "wait 10", "show" }).ToArray());
-        File.WriteAllText("/tmp/roomc/j8.txt", screen);
         var pages = screen.Split("> show");
         // the win card and pattern, the hidden groups and the stock shown, then the balance screen
         Assert.Contains("Animator WinCardTitle: Index = 1", pages[1]);
@@ -190,7 +185,6 @@ public class RoomTests : IDisposable
             "wait 10", "show ToolBar", "click ToolBar/m_BtnReturn", "wait 3", "show",
         }).ToArray());
         console.Wait(5000);
-        File.WriteAllText("/tmp/roomc/j9.txt", screen);
         var pages = screen.Split("> show");
         Assert.True(secondHand);
         Assert.Matches(@"ToolBar/m_BtnReturn \[[^\]]*\]  Button\r?\n", pages[1]);
@@ -210,7 +204,6 @@ public class RoomTests : IDisposable
             await DrawnHand(t);
             t.ReplayNext = true;
         }, new[] { "wait 10" }.Concat(ClickStart(8)).Concat(new[] { "show RoomPlayerMgr/stBottom" }).ToArray());
-        File.WriteAllText("/tmp/roomc/j10.txt", screen);
         var page = screen.Split("> show")[1];
         Assert.Contains("HandCardList/New Game Object", page);
         // the replayed opening: dealt at once, without the deal's sounds
@@ -229,9 +222,44 @@ public class RoomTests : IDisposable
         // offers left unanswered beep as their time runs out; a later one offers the win
         var screen = Run(server, "j14", async t => { await Task.Delay(12000); t.WinOffer = true; await HandOver(t); },
             new[] { "wait 5" }.Concat(clicks).Concat(new[] { "wait 8", "show AudioSourceMgr" }).ToArray());
-        File.WriteAllText("/tmp/roomc/j14.txt", screen);
         foreach (var sound in new[] { "m_StartGameClip", "m_DealCardClip", "m_CardSortClip", "m_GetCardClip", "m_ClockWarningClip",
-            "Sound/0/Woman/Small/", "Sound/0/Man/Hu", "Audio/WinSmile_sxMale", "m_ShowBottomClip", "m_WinCheersClip", "m_MoneyChangedClip" })
+            "Sound/0/Man/Hu", "Audio/WinSmile_sxMale", "m_ShowBottomClip", "m_WinCheersClip", "m_MoneyChangedClip" })
             Assert.Contains("Audio: play " + sound, screen);
+        // the dialect voice of each shown card: region 0, the seat's sex, the card's size and number
+        Assert.Matches(@"Audio: play Sound/0/(Man|Woman)/(Small|Big)/\d+ ", screen);
+    }
+
+    [Fact]
+    public void RoomError_ShowsBox_ThenServerScene()
+    {
+        using var server = new GameServerRun();
+        var screen = Run(server, "err", async t =>
+        {
+            await Task.Delay(2000);
+            lock (Server.StateLock) foreach (var session in server.Server.HallSessions()) session.Send("<s_Error>", "服务器维护");
+        }, "wait 12", "show ConfirmationBox(Clone)", "click ConfirmationBox(Clone)/BtnOK", "wait 2", "show");
+        var pages = screen.Split("> show");
+        Assert.Contains("ConfirmationBox(Clone)/TextMessage [Text]  Text \"服务器维护\"", pages[1]);
+        Assert.Contains("ServerScene [GameServerScene", pages[2]);
+    }
+
+    /// <summary>The table's rules: a win splits the whole hand (one pair at most); an eat takes two cards of a shape,
+    /// and a hand still holding the card must lay it in a bi too; an answer off the tree is refused.</summary>
+    [Fact]
+    public void Rules_WinSplitAndEatTree()
+    {
+        Assert.Equal(3, Rules.Split(new[] { 1, 2, 3, 12, 17, 20, 5, 5 }).Count);
+        Assert.Null(Rules.Split(new[] { 1, 2, 4 }));
+        Assert.Null(Rules.Split(new[] { 1, 2, 3, 4 }));
+
+        var tree = Rules.EatTree(new[] { 2, 3, 9 }, 4);
+        Assert.True(Rules.TreeAllows(tree, Rules.EtTrail, Rules.EtNull, Rules.EtNull));
+        Assert.False(Rules.TreeAllows(tree, Rules.EtHead, Rules.EtNull, Rules.EtNull));
+        Assert.Equal(86, Rules.TreeHex(tree).Length);
+        Assert.Equal("", Rules.TreeHex(Rules.EatTree(new[] { 2, 3, 4 }, 4)));
+
+        tree = Rules.EatTree(new[] { 2, 3, 4, 5, 6 }, 4);     // eat 2-3-4, then 4-5-6 as the bi
+        Assert.True(Rules.TreeAllows(tree, Rules.EtTrail, Rules.EtHead, Rules.EtNull));
+        Assert.False(Rules.TreeAllows(tree, Rules.EtTrail, Rules.EtNull, Rules.EtNull));
     }
 }

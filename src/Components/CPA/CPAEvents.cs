@@ -109,12 +109,18 @@ namespace Components.CPA
 
 		public void disposeGameLaunchEvent ()
 		{
-
+			if (!m_EventInfo.gameLaunchEvent)
+			{
+				StartCoroutine(doPostGameLaunchInfo(UDID, TOnlineGameInfos.instance().gameSign, Application.platform.ToString()));
+			}
 		}
 
 		public void disposeRecharge ()
 		{
-
+			if (isCPAUser && !m_EventInfo.rechargeEvent)
+			{
+				StartCoroutine(doPostRechargeInfo(UDID, TOnlineGameInfos.instance().gameSign, Application.platform.ToString()));
+			}
 		}
 
         public void RegisterEvent()
