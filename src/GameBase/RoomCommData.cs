@@ -282,7 +282,7 @@ namespace GameBase
         {
             TSpecialPaiInfo info = new TSpecialPaiInfo();
             info.SeatIndex = int.Parse(strList[2]);
-            info.Cards = GameImport.stringToCardNoArray(strList[3]);
+            info.Cards = strList[3].stringToCardNoArray();
             info.Type = (TSpecialPaiType)int.Parse(strList[4]);
             info.Fan = int.Parse(strList[5]);
             info.Money = Array.ConvertAll<string, int>(strList[6].Split(';'), int.Parse);
@@ -294,7 +294,7 @@ namespace GameBase
         {
             TDealedCardsMsg info = new TDealedCardsMsg();
             info.seatIdx = int.Parse(strList[2]);
-            info.cards = GameImport.stringListToCardNoArray(strList, 3);
+            info.cards = strList.stringListToCardNoArray(3);
             return info;
         }
     }

@@ -142,7 +142,7 @@ namespace GameBase
 
         public int GetSeatIndexBySeatType(TSeatType seatType)
         {
-            return GameImport.getMapSeatIdx(this.GetSelfSeatIndex(), seatType);
+            return this.GetSelfSeatIndex().getMapSeatIdx(seatType);
         }
 
         public int GetTax()
