@@ -63,28 +63,17 @@ namespace GameBase
 
         public static bool readInt(JsonReader reader, string propName, string fieldName, ref int value, int defaultValue)
         {
-            object obj;
-            if (!readValue(reader, propName, fieldName, out obj))
-            {
-                return false;
-            }
-            value = defaultValue;
-            try
-            {
-                if (null != obj)
-                {
-                    value = Convert.ToInt32(obj, CultureInfo.InvariantCulture);
-                }
-            }
-            catch (Exception)
-            {
-                value = defaultValue;
-            }
-            return true;
+            return readConverted(reader, propName, fieldName, ref value, defaultValue, Convert.ToInt32);
         }
 
         // 也接受字符串形式的数（如 "1.00"）。
         public static bool readFloat(JsonReader reader, string propName, string fieldName, ref float value, float defaultValue)
+        {
+            return readConverted(reader, propName, fieldName, ref value, defaultValue, Convert.ToSingle);
+        }
+
+        // 读出的值转换失败或为空时用 defaultValue。
+        private static bool readConverted<T>(JsonReader reader, string propName, string fieldName, ref T value, T defaultValue, Func<object, IFormatProvider, T> convert)
         {
             object obj;
             if (!readValue(reader, propName, fieldName, out obj))
@@ -96,7 +85,7 @@ namespace GameBase
             {
                 if (null != obj)
                 {
-                    value = Convert.ToSingle(obj, CultureInfo.InvariantCulture);
+                    value = convert(obj, CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception)

@@ -4,15 +4,7 @@ namespace Game.Tests;
 [Collection("server")]
 public class AvatarTests
 {
-    static string[] Login(string name) => new[]
-    {
-        "wait 1",
-        $"type Login(Clone)/InputUserName.InputFieldItem {name}",
-        "type Login(Clone)/InputPassword.InputFieldItem pw",
-        "call LoginScene.OnLoginClicked",
-        "wait 2",
-        "show",
-    };
+    static string[] Login(string name) => HostRun.SignIn(name, "pw").Append("show").ToArray();
 
     [Fact]
     public void NewAccount_DressesStepwise_Saves_BackOnServerSceneWithAvatar()

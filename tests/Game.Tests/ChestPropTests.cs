@@ -28,14 +28,7 @@ public class ChestPropTests : IDisposable
         PropService.FirstUpgradeExp = m_Exp;
     }
 
-    static string[] SignIn(string name) => new[]
-    {
-        "wait 1",
-        "type Login(Clone)/InputUserName.InputFieldItem " + name,
-        "type Login(Clone)/InputPassword.InputFieldItem secret",
-        "call LoginScene.OnLoginClicked",
-        "wait 2",
-    };
+    static string[] SignIn(string name) => HostRun.SignIn(name);
 
     /// <summary>The server console: every hand of the player's table ends in 荒庄 after firstMs (later hands after 1 s).</summary>
     static Task DrawnHands(string name, int firstMs, CancellationToken stop) => Task.Run(async () =>

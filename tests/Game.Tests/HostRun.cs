@@ -13,6 +13,16 @@ public sealed class HostRun : IDisposable
 
     public string DataPath { get; } = Directory.CreateTempSubdirectory("game-data-").FullName;
 
+    /// <summary>The login form's sign-in, typed as a user does.</summary>
+    public static string[] SignIn(string name, string password = "secret") => new[]
+    {
+        "wait 1",
+        "type Login(Clone)/InputUserName.InputFieldItem " + name,
+        "type Login(Clone)/InputPassword.InputFieldItem " + password,
+        "call LoginScene.OnLoginClicked",
+        "wait 2",
+    };
+
     /// <summary>Starts the host, types the commands, then quit; gives everything it printed.</summary>
     public string Run(params string[] commands)
     {

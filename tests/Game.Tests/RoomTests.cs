@@ -27,15 +27,7 @@ public class RoomTests : IDisposable
         Table.HitMs = m_Hit;
     }
 
-    static string[] Enter(string name) => new[]
-    {
-        "wait 1",
-        "type Login(Clone)/InputUserName.InputFieldItem " + name,
-        "type Login(Clone)/InputPassword.InputFieldItem secret",
-        "call LoginScene.OnLoginClicked",
-        "wait 2",
-        "click ServerScene/ServerListSprite/Server0",
-    };
+    static string[] Enter(string name) => HostRun.SignIn(name).Append("click ServerScene/ServerListSprite/Server0").ToArray();
 
     /// <summary>The server console: waits for the player's table, then runs the script on it.</summary>
     static Task Console(string name, Func<Table, Task> script) => Task.Run(async () =>

@@ -4,15 +4,7 @@ namespace Game.Tests;
 [Collection("server")]
 public class SignInTests
 {
-    public static readonly string[] Login =
-    {
-        "wait 1",
-        "type Login(Clone)/InputUserName.InputFieldItem alice",
-        "type Login(Clone)/InputPassword.InputFieldItem secret",
-        "call LoginScene.OnLoginClicked",
-        "wait 2",
-        "show",
-    };
+    public static readonly string[] Login = HostRun.SignIn("alice").Append("show").ToArray();
 
     [Fact]
     public void Login_ShowsPlayerInfoAndServerList()
