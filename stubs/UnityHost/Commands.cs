@@ -633,7 +633,7 @@ namespace UnityHost
             HostDriver.Post(() =>
             {
                 GameObject go = SceneTable.Place(type);
-                Console.WriteLine("added " + PathOf(go) + " [" + type.Name + "]");
+                Console.WriteLine(go == null ? "nothing added: " + type.Name + " (the log says why)" : "added " + PathOf(go) + " [" + type.Name + "]");
             });
         }
 

@@ -15,19 +15,21 @@ namespace UnityHost
 {
     public static class PropScreens
     {
-        /// <summary>SceneTable.Place: the screen for PropScene or PropGuide, null for any other type.</summary>
-        public static GameObject Place(Type type)
+        /// <summary>SceneTable.Place: the screen for PropScene or PropGuide (null: refused, the log says why); known is false for any other type.</summary>
+        public static GameObject Place(Type type, out bool known)
         {
+            known = true;
             if (type == typeof(PropScene)) return Panel();
             if (type == typeof(PropGuide)) return Guide();
+            known = false;
             return null;
         }
 
         static bool s_Defined;
 
         /// <summary>The prefabs: the panel (its guide text under a frame of its own, a status sprite per TEquipedStatus; the
-        /// other parts are the blank children a placeholder gives), the guide with its prop service comm, and the item
-        /// sounds with their clips.</summary>
+        /// other parts are the blank children a placeholder gives), the guide with its prop service comm, the item
+        /// sounds with their clips, and the guide's NPC (ScreenRecipes').</summary>
         static void DefinePrefabs()
         {
             if (s_Defined)
@@ -35,6 +37,7 @@ namespace UnityHost
                 return;
             }
             s_Defined = true;
+            ScreenRecipes.DefineNpcs();
             int statuses = Enum.GetValues(typeof(TEquipedStatus)).Length;
             var scene = new SceneDef("GameProps");
             scene.Prefab(Node.Prefab("GameProps", "Components.GameProp.PropScene")

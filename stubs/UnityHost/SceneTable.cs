@@ -420,10 +420,13 @@ namespace UnityHost
         /// <summary>`add`: a new root GameObject with the component, given the scene's deserialisation defaults before it awakes.</summary>
         public static GameObject Place(Type type)
         {
-            GameObject screen = StoreScreens.Place(type) ?? PropScreens.Place(type) ?? ScreenRecipes.Place(type);
-            if (screen != null)
+            bool known;
+            GameObject screen = StoreScreens.Place(type, out known);
+            if (!known) screen = PropScreens.Place(type, out known);
+            if (!known) screen = ScreenRecipes.Place(type, out known);
+            if (known)
             {
-                return screen;
+                return screen;   // null: the screen refused (the log says why)
             }
             var go = new GameObject(type.Name);
             UnityRuntime.AddSceneComponent(go, type);

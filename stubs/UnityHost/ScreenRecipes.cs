@@ -28,9 +28,10 @@ namespace UnityHost
         /// <summary>The message the NPC screens play: two text parts with a 2 s pause between them.</summary>
         public const string Subtitles = "欢迎来到碰胡子！[interval=2]点一下屏幕可以跳过。";
 
-        /// <summary>SceneTable.Place: the screen for a type of J21-J24 or Test, null for any other type.</summary>
-        public static GameObject Place(Type type)
+        /// <summary>SceneTable.Place: the screen for a type of J21-J24 or Test (null: refused, the log says why); known is false for any other type.</summary>
+        public static GameObject Place(Type type, out bool known)
         {
+            known = true;
             if (type == typeof(NpcAnimation)) return Npc();
             if (type == typeof(GenericGuideNpcAnimation)) return Wrapper(() => GenericGuideNpcAnimation.CreateInstance(
                 new TGuideMessage { message = Subtitles }, (go, guide) => Log("the guide NPC has finished: " + guide.message)));
@@ -45,6 +46,7 @@ namespace UnityHost
             if (type == typeof(CPAEvents)) return Cpa();
             if (type == typeof(AnimationsMgr)) return AnimationTool();
             if (type == typeof(Test)) return TableTest();
+            known = false;
             return null;
         }
 
@@ -59,8 +61,8 @@ namespace UnityHost
 
         /// <summary>The prefabs: the NPC (a legacy Animation with Idle and two Speak clips), its wrappers, the review box (a
         /// world-space Canvas and its text), the clearance NPC (reward timings per island, the reward prefab with its chest,
-        /// a chip prefab per TMoneyType and the avatar drawer).</summary>
-        static void DefineNpcs()
+        /// a chip prefab per TMoneyType and the avatar drawer); PropScreens' guide uses them too.</summary>
+        internal static void DefineNpcs()
         {
             if (s_Npcs)
             {

@@ -3,7 +3,8 @@
 // then does what its caller would: the dress store is started with the signed-in player (the
 // Controller's entrance data and the archived login, as Controller hands them to CreateAvatarScene), the recharge store
 // gets the signed-in user and a listener, the exchange store its address and a listener. The listeners stand for the missing
-// recharge and exchange screens: they write what they are told to the log (`show` prints it).
+// recharge and exchange screens: they write what they are told to the log (`show` prints it), and the recharge screen's
+// shows each product in a RechargeCellView cell (SetInfo with the product model), as that screen would.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -22,12 +23,14 @@ namespace UnityHost
 
         const int CellCount = 6;
 
-        /// <summary>SceneTable.Place: the screen for a store type, null for any other type.</summary>
-        public static GameObject Place(Type type)
+        /// <summary>SceneTable.Place: the screen for a store type (null: refused, the log says why); known is false for any other type.</summary>
+        public static GameObject Place(Type type, out bool known)
         {
+            known = true;
             if (type == typeof(DressScenes)) return DressStore();
             if (type == typeof(GenericStore)) return Recharge();
             if (type == typeof(ExchangeStore)) return Exchange();
+            known = false;
             return null;
         }
 
@@ -103,11 +106,23 @@ namespace UnityHost
 
         // ---------------------------------------------------------------- recharge and exchange
 
+        static bool s_Cells;
+
+        /// <summary>The recharge store and the list its screen fills (Cells); the screen's prefabs: a product cell (its texts,
+        /// places and flag are the blank children a placeholder gives) and the product model it shows (a mesh).</summary>
         static GameObject Recharge()
         {
-            GameObject root = Build(new SceneDef("GenericStore", new Node("GenericStore", "Generic.Store.GenericStore")));
+            if (!s_Cells)
+            {
+                s_Cells = true;
+                var prefabs = new SceneDef("RechargeCells");
+                prefabs.Prefab(Node.Prefab("RechargeCell", "Generic.Store.RechargeCellView"))
+                       .Prefab(Node.Prefab("RechargeProduct", "UnityEngine.MeshRenderer"));
+                prefabs.Build();
+            }
+            GameObject root = Build(new SceneDef("GenericStore", new Node("GenericStore", "Generic.Store.GenericStore").Add(new Node("Cells"))));
             var store = root.GetComponent<GenericStore>();
-            store.Scenes = new StoreListener();
+            store.Scenes = new StoreListener(root.transform.Find("Cells"));
             TCharacterBase player;
             TLoginInfo login;
             if (SignedIn(out player, out login))
@@ -127,9 +142,17 @@ namespace UnityHost
         }
     }
 
-    /// <summary>The screens that would show the recharge and exchange stores' answers: each answer goes to the log.</summary>
+    /// <summary>The screens that would show the recharge and exchange stores' answers: each answer goes to the log; the
+    /// recharge screen shows the product list in its cells.</summary>
     public sealed class StoreListener : IGenericStoreScenes, IExchangeStoreDelegate
     {
+        readonly Transform m_Cells;
+
+        public StoreListener(Transform cells = null)
+        {
+            m_Cells = cells;
+        }
+
         static void Tell(string what, bool valid, object data, string error)
         {
             UnityRuntime.Log("UnityHost: " + what + (valid ? " " : " (not valid) ") + Describe(data) + (string.IsNullOrEmpty(error) ? "" : " error: " + error));
@@ -147,7 +170,25 @@ namespace UnityHost
         }
 
         public void didReceiveReceiptResult(bool isVerified, TReceiptResult result, string error) { Tell("receipt result", isVerified, result, error); }
-        public void didReceiveProducts(bool isValid, TProduct[] products, string error) { Tell("products", isValid, products, error); }
+        /// <summary>A RechargeCell per product, in place of the last list's cells.</summary>
+        public void didReceiveProducts(bool isValid, TProduct[] products, string error)
+        {
+            Tell("products", isValid, products, error);
+            if (!isValid)
+            {
+                return;
+            }
+            foreach (Transform old in m_Cells)
+            {
+                UnityEngine.Object.Destroy(old.gameObject);
+            }
+            foreach (TProduct product in products)
+            {
+                var cell = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("RechargeCell"));
+                cell.transform.SetParent(m_Cells);
+                cell.GetComponent<RechargeCellView>().SetInfo(product, Resources.Load<GameObject>("RechargeProduct"));
+            }
+        }
         public void didEncashStart(string productId) { Tell("encash start", true, productId, null); }
         public void didReceivePropsArray(bool isValid, TPropsItem[] propsArray, string errorString) { Tell("exchange props", isValid, propsArray, errorString); }
         public void didReceiveBuyPropsResult(bool isValid, TBuyPropsResult result, string errorString) { Tell("exchange bought", isValid, result, errorString); }

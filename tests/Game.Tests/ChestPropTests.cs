@@ -189,6 +189,8 @@ public class ChestPropTests : IDisposable
         var guidePages = guide.Split("> show");
         Assert.Contains("UnityHost: the guide offers the item (g16 owns none)", guidePages[1]);
         Assert.Contains("每局胜利可额外获得200悟性", guidePages[1]);
+        Assert.Contains("Animation m_Npc: cross-fade to Speak", guidePages[1]);   // the NPC speaks
+        Assert.DoesNotContain("Exception", guide);
         Assert.Contains("UnityHost: guide answer: hasProp False, toBuyProp True", guidePages[2]);
     }
 }

@@ -96,6 +96,7 @@ public class HallTests : IDisposable
         Assert.Contains("ToolBar/m_BtnSoundTurnOff [Button]", second);
         Assert.DoesNotContain("ToolBar/m_BtnSoundTurnOn [Button]", second);
         Assert.Contains("ToolBar/m_BtnSoundTurnOn [Button", third.Split("> show")[1]);
+        Assert.DoesNotContain("click not taken", first + third);   // each sound button hides itself
     }
 
     [Fact]

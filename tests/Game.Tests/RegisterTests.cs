@@ -42,6 +42,7 @@ public class RegisterTests
         // the agreement the server's newer version names, fetched from the agreement address createRegister was given
         Assert.Contains("AgreementItem.AgreementText [Text]  Text \"碰胡子用户注册协议", screen);
         Assert.Contains("GUI/TextName [Text]  Text \"newbie1\"", screen);
+        Assert.DoesNotContain("click not taken", screen);   // the clicks that hide their own page were taken
         var account = server.Server.Accounts["newbie1"];
         Assert.Equal("11010519491231002X", account.IdNumber);
         Assert.Equal(GameServer.Server.Md5Hex("abc123"), account.PasswordMd5);

@@ -26,5 +26,6 @@ public class ServerListTests
         Assert.Contains("你至少需要5000悟性值", pages[3]);
         Assert.Contains("GameRoomScene [", pages[4]);
         Assert.Contains(server.Server.Halls[0].Sessions, s => s.Name == "alice");
+        Assert.DoesNotContain("click not taken", screen);   // BtnNextPage hides itself
     }
 }

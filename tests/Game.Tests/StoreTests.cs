@@ -1,6 +1,6 @@
 namespace Game.Tests;
 
-/// <summary>J20: the dress store placed by the host, against the web stand-in's stores.</summary>
+/// <summary>J20: the dress store and the recharge store's product list placed by the host, against the web stand-in's stores.</summary>
 [Collection("server")]
 public class StoreTests
 {
@@ -42,9 +42,14 @@ public class StoreTests
         Assert.True(account.Items["maleGeneric/hair_4/mat0"].Equipped);
 
         using var again = new HostRun(server);
-        var after = again.Run(OpenHair.Append("show " + Detail).ToArray());
+        var after = again.Run(OpenHair.Concat(new[]
+            { "show " + Detail, "add GenericStore", "call GenericStore.GetProducts app-store true", "wait 1", "show GenericStore" }).ToArray());
         Assert.Contains("TextName [Text]  Text \"发型1\"", after);
         Assert.DoesNotContain("购 买", after);
+        // the recharge store's product list, a RechargeCellView per product
+        Assert.Contains("Cells/RechargeCell(Clone)/TextName [Text]  Text \"60微信\"", after);
+        Assert.Contains("Cells/RechargeCell(Clone)#1/TextPrice [Text]  Text \"<color=yellow>¥30</color>\"", after);
+        Assert.Contains("Cells/RechargeCell(Clone)#1/ProductParent/RechargeProduct(Clone)", after);
     }
 
     [Fact]

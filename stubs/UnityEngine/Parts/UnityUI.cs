@@ -81,13 +81,16 @@ namespace UnityEngine
                 UnityRuntime.Log("UI: can't click " + PathOf(go) + ": " + blocker);
                 return false;
             }
+            // whether the control takes the click is read before it runs: its handler may hide or disable it
+            GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            Selectable control = clickHandler != null ? clickHandler.GetComponent<Selectable>() : go.GetComponent<Selectable>();
+            bool refused = control != null && (!control.IsInteractable() || !control.IsActive());
             PointerEventData data = Pointer(go);
             data.pointerEnter = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
             data.eligibleForClick = true;
             data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler)
-                ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+                ?? clickHandler;
             GameObject up = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-            GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             bool clicked = false;
             if (data.eligibleForClick && clickHandler != null)
             {
@@ -98,8 +101,7 @@ namespace UnityEngine
                 UnityRuntime.Log("UI: nothing at " + PathOf(go) + " takes a click");
                 return false;
             }
-            Selectable control = clickHandler != null ? clickHandler.GetComponent<Selectable>() : go.GetComponent<Selectable>();
-            if (control != null && (!control.IsInteractable() || !control.IsActive()))
+            if (refused)
             {
                 UnityRuntime.Log("UI: " + PathOf(control.gameObject) + " is not interactable");
                 return false;
