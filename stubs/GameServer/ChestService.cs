@@ -1,6 +1,6 @@
 // Stand-in of the game server's chest ("宝箱") tasks over the hall connection (the same socket carries the room): one
 // task per player. New → opened (processing) → a hand at a time → finished → claimed (the award added to the player's
-// money, then a new task); the console's "expire" ends a task early (then a new task).
+// chips, then a new task); the console's "expire" ends a task early (then a new task).
 using System.Runtime.CompilerServices;
 
 namespace GameServer;
@@ -15,7 +15,7 @@ public class ChestTask
 
 public class ChestService
 {
-    /// <summary>Hands to play for a task, and its award (money, 悟性).</summary>
+    /// <summary>Hands to play for a task, and its award (chips, 悟性).</summary>
     public static int HandsPerTask = 3, Award = 500;
     static int s_NextId = 1;
     static readonly ConditionalWeakTable<Account, ChestTask> s_Tasks = new();
@@ -74,7 +74,7 @@ public class ChestService
         if (m_Session.Account == null) return;
         var t = TaskOf(m_Session.Account);
         if (t.Id != f.ElementAtOrDefault(0) || t.State != ChestTask.Finished) { SendTask(m_Session); return; }
-        m_Session.Account.Money += Award;
+        m_Session.Account.Chip += Award;     // the chips the room shows
         m_Session.Send("<s_Chest_Receive_Award>", t.Id, $"恭喜获得{Award}悟性", 0, Award);
         t.State = ChestTask.Expired;    // done: the next TaskOf makes a new task
         SendTask(m_Session);

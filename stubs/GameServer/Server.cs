@@ -15,7 +15,7 @@ public class Account
     public ulong CurExp;
     public ulong UpgradeExp = 100;
     public int Grade = 1;
-    public string RegionId = "0";
+    public string RegionId = "0000";   // the client's default dialect (DialectManager)
     public string RegionName = "";
     // web stand-in (WebAccounts/WebStores): money, registration data, owned dresses/props by id, purchases
     public long Money = Server.NewPlayerMoney;  // 悟性

@@ -106,7 +106,9 @@ public class Table
                 Send("<sh_Avatar_End>", Names[s]);
                 continue;
             }
-            var robot = new Account { Name = Names[s], Chip = m_Chips[s], Sex = s % 2, Grade = 1 + s };
+            // both sexes (1 男, 2 女) and two regions: the client's default dialect "0000" and 湖南.长沙 "4301"
+            var robot = new Account { Name = Names[s], Chip = m_Chips[s], Sex = 2 - s % 2, Grade = 1 + s,
+                RegionId = s == 1 ? "4301" : "0000", RegionName = s == 1 ? "湖南.长沙" : "" };
             Send("<sh_UI>", Server.PlayerInfo(robot));
             Send("<sh_Avatar_Start>", Names[s]);
             Send("<sh_Avatar_Item>", Names[s], "cloth", "maleGeneric/cloth_5/mat0", 0);
@@ -193,6 +195,7 @@ public class Table
         bool replay = ReplayNext;
         ReplayNext = false;
 
+        m_Chips[PlayerSeat] = m_Player.Account.Chip;
         for (int s = 0; s < 4; s++) Game("<sg_Player_Money>", Names[s], m_Chips[s]);
         if (replay) Send("<sg_Pai_Pu>", "Start");
         Game("<sg_QiJu_ID>", s_NextGame++);
@@ -315,7 +318,8 @@ public class Table
 
     void Pay(int seat, long money)
     {
-        m_Chips[seat] += money;
+        // the player's chips are the account's (a chest award adds to them between payments)
+        m_Chips[seat] = (IsPlayer(seat) ? m_Player.Account.Chip : m_Chips[seat]) + money;
         if (IsPlayer(seat)) m_Player.Account.Chip = m_Chips[seat];
     }
 

@@ -167,6 +167,7 @@ namespace UnityHost
             scene.On("BtnStart", "Button.onClick", "GameRoomScene", "GameRoomScene.DoStartGameEvent")
                  .On("TuoGuanObj", "Button.onClick", "GameRoomScene", "GameRoomScene.OnCancleDelegate")
                  .On("ChatManager", "ChatManager.ChatInputEndEvent", "GameRoomScene", "GameRoomScene.OnChat")
+                 .On("ChestScene", "ChestScene.OnUpdateMoneyEvent", "GameRoomScene", "GameRoomScene.AddSelfMoney")
                  .On("OperationBar", "OperationBar.OperationEvent", "GameRoomScene", "GameModelScene.OnOperationBarEvent")
                  .On("OperationBar/BtnEat", "Button.onClick", "OperationBar", "OperationBar.OnButtonEatClick")
                  .On("OperationBar/BtnBump", "Button.onClick", "OperationBar", "OperationBar.OnButtonBumpClick")

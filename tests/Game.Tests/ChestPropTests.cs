@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using GameServer;
 
 namespace Game.Tests;
@@ -70,8 +71,8 @@ public class ChestPropTests : IDisposable
         {
             "click ServerScene/ServerListSprite/Server0", "wait 3", "show ChestScene",
             "wait 12", "click ChestScene/BaoXiang", "wait 1", "show ChestScene",
-            "click BtnStart", "wait 16", "show ChestScene",
-            "click ChestScene/BaoXiang", "wait 1", "show ChestScene",
+            "click BtnStart", "wait 16", "show ChestScene", "show RoomPlayerInfoMgr/stBottom/textMoney",
+            "click ChestScene/BaoXiang", "wait 1", "show ChestScene", "show RoomPlayerInfoMgr/stBottom/textMoney",
             "wait 6", "show ChestScene",
         }).ToArray());
         var pages = screen.Split("> show");
@@ -82,12 +83,14 @@ public class ChestPropTests : IDisposable
         // a hand later: finished
         Assert.Contains("TaskProgress [Text]  Text \"1/1\"", pages[3]);
         Assert.Contains("Animator ChestAnimator: trigger Finish", pages[3]);
-        // claimed: the award shown, the money added; then the next task
-        Assert.Contains("TaskAwardNum [Text]  Text \"+500\"", pages[4]);
-        Assert.Contains("Animator ChestAnimator: trigger ReceiveAward", pages[4]);
-        Assert.Contains("GA: Design Chest-ReceiveAward", pages[4]);
-        Assert.Equal(Server.NewPlayerMoney + 500, account.Money);
-        Assert.Contains("Animator ChestAnimator: trigger NewTask", pages[5]);
+        // claimed: the award shown, the room's money raised by it (the server's chips); then the next task
+        Assert.Contains("TaskAwardNum [Text]  Text \"+500\"", pages[5]);
+        Assert.Contains("Animator ChestAnimator: trigger ReceiveAward", pages[5]);
+        Assert.Contains("GA: Design Chest-ReceiveAward", pages[5]);
+        long Money(string page) => long.Parse(Regex.Match(page, @"textMoney \[.*DigitSprite.Value=(\d+)").Groups[1].Value);
+        Assert.Equal(Money(pages[4]) + 500, Money(pages[6]));
+        Assert.Equal(account.Chip, Money(pages[6]));
+        Assert.Contains("Animator ChestAnimator: trigger NewTask", pages[7]);
         Assert.DoesNotContain("Exception", screen);
     }
 

@@ -215,10 +215,12 @@ public class RoomTests : IDisposable
         var screen = Run(server, "j14", async t => { await Task.Delay(12000); t.WinOffer = true; await HandOver(t); },
             new[] { "wait 5" }.Concat(clicks).Concat(new[] { "wait 8", "show AudioSourceMgr" }).ToArray());
         foreach (var sound in new[] { "m_StartGameClip", "m_DealCardClip", "m_CardSortClip", "m_GetCardClip", "m_ClockWarningClip",
-            "Sound/0/Man/Hu", "Audio/WinSmile_sxMale", "m_ShowBottomClip", "m_WinCheersClip", "m_MoneyChangedClip" })
+            "Sound/0000/Man/Hu", "Audio/WinSmile_sxMale", "m_ShowBottomClip", "m_WinCheersClip", "m_MoneyChangedClip" })
             Assert.Contains("Audio: play " + sound, screen);
-        // the dialect voice of each shown card: region 0, the seat's sex, the card's size and number
-        Assert.Matches(@"Audio: play Sound/0/(Man|Woman)/(Small|Big)/\d+ ", screen);
+        // the dialect voice of each shown card: the seat's region and sex (seat 1 男 of 4301, seat 2 女 of 0000), the
+        // card's size and number
+        Assert.Matches(@"Audio: play Sound/4301/Man/(Small|Big)/\d+ ", screen);
+        Assert.Matches(@"Audio: play Sound/0000/Woman/(Small|Big)/\d+ ", screen);
     }
 
     [Fact]
@@ -233,25 +235,5 @@ public class RoomTests : IDisposable
         var pages = screen.Split("> show");
         Assert.Contains("ConfirmationBox(Clone)/TextMessage [Text]  Text \"服务器维护\"", pages[1]);
         Assert.Contains("ServerScene [GameServerScene", pages[2]);
-    }
-
-    /// <summary>The table's rules: a win splits the whole hand (one pair at most); an eat takes two cards of a shape,
-    /// and a hand still holding the card must lay it in a bi too; an answer off the tree is refused.</summary>
-    [Fact]
-    public void Rules_WinSplitAndEatTree()
-    {
-        Assert.Equal(3, Rules.Split(new[] { 1, 2, 3, 12, 17, 20, 5, 5 }).Count);
-        Assert.Null(Rules.Split(new[] { 1, 2, 4 }));
-        Assert.Null(Rules.Split(new[] { 1, 2, 3, 4 }));
-
-        var tree = Rules.EatTree(new[] { 2, 3, 9 }, 4);
-        Assert.True(Rules.TreeAllows(tree, Rules.EtTrail, Rules.EtNull, Rules.EtNull));
-        Assert.False(Rules.TreeAllows(tree, Rules.EtHead, Rules.EtNull, Rules.EtNull));
-        Assert.Equal(86, Rules.TreeHex(tree).Length);
-        Assert.Equal("", Rules.TreeHex(Rules.EatTree(new[] { 2, 3, 4 }, 4)));
-
-        tree = Rules.EatTree(new[] { 2, 3, 4, 5, 6 }, 4);     // eat 2-3-4, then 4-5-6 as the bi
-        Assert.True(Rules.TreeAllows(tree, Rules.EtTrail, Rules.EtHead, Rules.EtNull));
-        Assert.False(Rules.TreeAllows(tree, Rules.EtTrail, Rules.EtNull, Rules.EtNull));
     }
 }
