@@ -141,7 +141,7 @@ public class AudioSourceMgr : MonoBehaviour, IAudioSource
         if (!g_IsDone)
         {
             g_SourceMsg = (AudioSourceMgr)FindObjectOfType(typeof(AudioSourceMgr));
-            g_IsDone = (g_SourceMsg != null);
+            g_IsDone = true;
         }
 
         return g_SourceMsg;

@@ -393,7 +393,7 @@ public class CharacterCfg : MonoBehaviour
         {
             TSeatType seat = (TSeatType)seatFlag;
             TGenericAnimationParams ap = LandlordAvatarsCfgs.getRotationOffsetParams(gameObject, seat);
-            return (ap != null) ? ap.vcData : Vector3.zero;
+            return ap.vcData;
         }
 
         return Vector3.zero;

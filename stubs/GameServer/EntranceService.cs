@@ -1,5 +1,6 @@
-// Stand-in of the game's entrance (login) server: sign-in, player info, the avatar rows (or create_avatar for an
-// account that has none yet), dress-config and dress-expiry notices, and the server list.
+// Stand-in of the game's entrance (login) server: sign-in (or the refusal the console marked: resetpassword, unregister),
+// player info, the avatar rows (or create_avatar for an account that has none yet), dress-config and dress-expiry
+// notices, and the server list.
 namespace GameServer;
 
 public class EntranceService
@@ -29,6 +30,12 @@ public class EntranceService
         else if (account.PasswordMd5 != pwd)
         {
             m_Session.Send("<s_Error>", "用户名或密码错误");
+            return;
+        }
+        if (account.NextLogon != null)
+        {
+            m_Session.Send("<sh_Logon>", account.NextLogon);
+            account.NextLogon = null;
             return;
         }
         m_Session.Account = account;

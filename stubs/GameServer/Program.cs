@@ -4,7 +4,8 @@
 // Web stand-in: --web-port N (8080, 0 = any free port), --dress-config FILE (WebDressConfigs.txt beside the program),
 // --dress-life-ms N (life of timed dresses/props bought or created from now on, to see them expire).
 // Console commands reach the connected hall players: error <text>, money <text>, guide <text>, expire (their chest
-// tasks expire), accounts, quit; prop <name> (the player wears a wuxing prop);
+// tasks expire), accounts, quit; prop <name> (the player wears a wuxing prop); resetpassword <name>, unregister <name>
+// (that account's next sign-in is answered so);
 // at the tables: win (win offer on the next card), auto (auto-play for the player), replay (the next hand's opening
 // as a replay), drawn (the stock runs out at the next draw: 荒庄), grade (a grade change), greatwin [text] (a great-win notice), tables.
 using GameServer;
@@ -50,6 +51,11 @@ while ((line = Console.ReadLine()) != null)
                 if (server.Accounts.TryGetValue(text, out var owner)) { PropService.Give(server, owner); Console.WriteLine($"{owner.Name} wears a wuxing prop"); }
                 else Console.WriteLine("prop <account name>");
                 break;
+            case "resetpassword":
+            case "unregister":
+                if (server.Accounts.TryGetValue(text, out var marked)) { marked.NextLogon = parts[0]; Console.WriteLine($"{marked.Name}'s next sign-in: {parts[0]}"); }
+                else Console.WriteLine(parts[0] + " <account name>");
+                break;
             case "win": foreach (var t in Table.All) t.WinOffer = true; break;
             case "auto": foreach (var t in Table.All) t.SetAutoPlay(true); break;
             case "replay": foreach (var t in Table.All) t.ReplayNext = true; break;
@@ -62,7 +68,7 @@ while ((line = Console.ReadLine()) != null)
             case "quit": server.Stop(); return;
             case "": break;
             default:
-                Console.WriteLine("commands: error <text>, money <text>, guide <text>, expire, prop <name>, accounts, win, auto, replay, drawn, grade, " +
+                Console.WriteLine("commands: error <text>, money <text>, guide <text>, expire, prop <name>, resetpassword <name>, unregister <name>, accounts, win, auto, replay, drawn, grade, " +
                     "greatwin [text], tables, quit");
                 break;
         }

@@ -22,6 +22,7 @@ public class Account
     public long Coin;                           // 金币
     public long Wx;                             // 微信 (app-store recharge, never paid here)
     public string RealName = "", IdNumber = "", RegisterInfo = "";
+    public string NextLogon;                    // console: "resetpassword" or "unregister" answers the next sign-in
     public readonly Dictionary<string, OwnedItem> Items = new(StringComparer.OrdinalIgnoreCase);
     public readonly List<string> Purchases = new();
 }

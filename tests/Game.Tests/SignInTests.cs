@@ -21,13 +21,18 @@ public class SignInTests
     }
 
     [Fact]
-    public void WrongPassword_ShowsRefusal_ThenQuits()
+    public void WrongPassword_ResetPassword_Unregistered_ShowRefusals_ThenQuits()
     {
         using var server = new GameServerRun();
         server.AddPlayer("alice", "other");
+        server.AddPlayer("bob", "secret").NextLogon = "resetpassword";     // the console's `resetpassword bob`
+        server.AddPlayer("carol", "secret").NextLogon = "unregister";      // `unregister carol`
         using var host = new HostRun(server);
-        var screen = host.Run(Login.Append("call ConfirmationBox.OnButtonOkClicked").Append("wait 1").ToArray());
+        var screen = host.Run(Login.Concat(HostRun.SignIn("bob")).Concat(HostRun.SignIn("carol"))
+            .Append("show").Append("call ConfirmationBox.OnButtonOkClicked").Append("wait 1").ToArray());
         Assert.Contains("用户名或密码错误", screen);
+        Assert.Contains("登录失败，您必须重置当前密码。", screen);
+        Assert.Contains("登录失败，您的输入的帐号还未注册。", screen);
         Assert.Contains("exit (Application.Quit)", screen);
     }
 

@@ -466,7 +466,7 @@ namespace Components.GameProp
             updateUpgradeInfo(statusInfo);
             TextProgress.text = StoreMessages.formatPropProgress(statusInfo.duiJu, statusInfo.duiJuLimit);
             updateCoolDownTime(statusInfo);
-            PropStatusUpdateAction?.Invoke(statusInfo);
+            PropStatusUpdateAction(statusInfo);
             if (!flag)
             {
                 return;

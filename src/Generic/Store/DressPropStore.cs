@@ -122,8 +122,6 @@ namespace Generic.Store
 					GAImportBase.BuyProp(prop.id);
 					this.m_DressPropComm.BuyProp(prop.id, doReceiveOperatePropResult);
 				}
-				else
-					this.operationResultAction(string.Empty, null);
 			}
 			else if (prop.storeType == TStoreCategory.stProp)
 			{
@@ -142,8 +140,6 @@ namespace Generic.Store
 					GAImportBase.PropEquip(prop.id);
 					this.m_DressPropComm.EquipProp(prop.id, doReceiveOperatePropResult);
 				}
-				else
-					this.operationResultAction(string.Empty, null);
 			}
 		}
 
