@@ -106,7 +106,7 @@ public class Table
                 Send("<sh_Avatar_End>", Names[s]);
                 continue;
             }
-            var robot = new Account { Name = Names[s], Chip = m_Chips[s], Sex = s % 2, Grade = 1 + s };
+            var robot = new Account { Name = Names[s], Chip = m_Chips[s], Sex = 1 + s % 2, Grade = 1 + s };
             Send("<sh_UI>", Server.PlayerInfo(robot));
             Send("<sh_Avatar_Start>", Names[s]);
             Send("<sh_Avatar_Item>", Names[s], "cloth", "maleGeneric/cloth_5/mat0", 0);

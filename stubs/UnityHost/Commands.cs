@@ -166,6 +166,11 @@ namespace UnityHost
                     string p = AnimatorParams(an);
                     if (p.Length > 0) animator += " Animator{" + p + "}";
                 }
+                // an avatar's combined parts: a material per part (Materials/<prefab>/<mesh>/<material>)
+                if (c is SkinnedMeshRenderer smr && smr.sharedMaterials.Length > 0)
+                {
+                    animator += " parts{" + string.Join(",", smr.sharedMaterials.Select(m => m == null ? "null" : m.name)) + "}";
+                }
             }
             if (names.Count > 0)
             {

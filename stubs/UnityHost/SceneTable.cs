@@ -243,8 +243,8 @@ namespace UnityHost
         static bool s_CharacterClips;
 
         /// <summary>The clips the character prefabs (Resources "Elements/&lt;prefab&gt;/&lt;prefab&gt;", TCharacterCategories) hold: one per
-        /// name prefix that CharacterCfg, BaseCharacter and AvatarsAnimations sort them by; RoomPlayerAvatar asks for "FashionShow"
-        /// and "pass" by name.</summary>
+        /// name prefix that CharacterCfg, BaseCharacter and AvatarsAnimations sort them by, and a second win clip (AnimationConfigs.txt
+        /// gives "win" to the player, "win2" to computer seats); RoomPlayerAvatar asks for "FashionShow" and "pass" by name.</summary>
         static void CharacterClips()
         {
             if (s_CharacterClips)
@@ -255,7 +255,7 @@ namespace UnityHost
             foreach (string prefab in new[] { "femaleGeneric", "maleGeneric" })
             {
                 Animation animation = Resources.Load<GameObject>("Elements/" + prefab + "/" + prefab).GetComponent<Animation>();
-                foreach (string clip in new[] { "startPose", "idle", "FashionShow", "play", "pass", "win", "lose" })
+                foreach (string clip in new[] { "startPose", "idle", "FashionShow", "play", "pass", "win", "win2", "lose" })
                 {
                     animation.AddClip(new AnimationClip { name = clip }, clip);
                 }

@@ -1,3 +1,5 @@
+using GameServer;
+
 namespace Game.Tests;
 
 /// <summary>J12 create avatar, J13 seat and preview avatars, J17 dress config and dress expiry.</summary>
@@ -85,10 +87,15 @@ public class AvatarTests
     [Fact]
     public void SeatAvatars_BuiltFromData_PlayIdle_InServerSceneAndRoom()
     {
+        // seed 1: once the player's turns time out (auto-play), computer seat 1 (female) wins at once
+        var (seed, pause, action, hit) = (Table.Seed, Table.PauseMs, Table.ActionMs, Table.HitMs);
+        (Table.Seed, Table.PauseMs, Table.ActionMs, Table.HitMs) = (1, 0, 1000, 1000);
         using var server = new GameServerRun();
         server.AddPlayer("alice", "secret");
         using var host = new HostRun(server);
-        var screen = host.Run(SignInTests.Login.Concat(new[] { "click ServerScene/ServerListSprite/Server0", "wait 2", "show" }).ToArray());
+        string screen;
+        try { screen = host.Run(SignInTests.Login.Concat(new[] { "click ServerScene/ServerListSprite/Server0", "wait 2", "show", "wait 45", "show" }).ToArray()); }
+        finally { (Table.Seed, Table.PauseMs, Table.ActionMs, Table.HitMs) = (seed, pause, action, hit); }
         var pages = screen.Split("> show");
         Assert.Contains("PlayersAvatar/Avatar_stBottom/maleGeneric [Animation, CharacterCfg, SkinnedMeshRenderer]", pages[1]);
         Assert.Contains("Animation maleGeneric: cross-fade to idle", pages[1]);
@@ -103,5 +110,11 @@ public class AvatarTests
         }).ToList();
         Assert.Contains("maleGeneric", prefabs);
         Assert.Contains("Animation maleGeneric: queue idle", pages[2]);
+        // the computer seats (seats 1 and 3 female) wear the robot outfit's one part
+        Assert.Contains("PlayersAvatar/Avatar_stLeft/femaleGeneric [Animation, CharacterCfg, SkinnedMeshRenderer] parts{Materials/femaleGeneric/cloth_5/mat0}", pages[2]);
+        Assert.Contains("PlayersAvatar/Avatar_stTop/maleGeneric [Animation, CharacterCfg, SkinnedMeshRenderer] parts{Materials/maleGeneric/cloth_5/mat0}", pages[2]);
+        // the winning computer seat plays the win clip AnimationConfigs.txt marks robot, not the player's (free) one
+        Assert.Contains("Animation femaleGeneric: cross-fade to win2", pages[3]);
+        Assert.DoesNotMatch(@"cross-fade to win\r?\n", pages[3]);
     }
 }
