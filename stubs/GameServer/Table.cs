@@ -107,7 +107,7 @@ public class Table
                 continue;
             }
             // both sexes (1 男, 2 女) and two regions: the client's default dialect "0000" and 湖南.长沙 "4301"
-            var robot = new Account { Name = Names[s], Chip = m_Chips[s], Sex = 2 - s % 2, Grade = 1 + s,
+            var robot = new Account { Name = Names[s], Chip = m_Chips[s], Sex = 1 + s % 2, Grade = 1 + s,
                 RegionId = s == 1 ? "4301" : "0000", RegionName = s == 1 ? "湖南.长沙" : "" };
             Send("<sh_UI>", Server.PlayerInfo(robot));
             Send("<sh_Avatar_Start>", Names[s]);
