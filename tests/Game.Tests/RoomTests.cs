@@ -217,10 +217,10 @@ public class RoomTests : IDisposable
         foreach (var sound in new[] { "m_StartGameClip", "m_DealCardClip", "m_CardSortClip", "m_GetCardClip", "m_ClockWarningClip",
             "Sound/0000/Man/Hu", "Audio/WinSmile_sxMale", "m_ShowBottomClip", "m_WinCheersClip", "m_MoneyChangedClip" })
             Assert.Contains("Audio: play " + sound, screen);
-        // the dialect voice of each shown card: the seat's region and sex (seat 1 女 of 4301, seat 3 女 of 0000; the player 男), the
+        // the dialect voice of each shown card: the seat's region and sex (seat 1 女 of 4301, seat 2 男 of 0000), the
         // card's size and number
         Assert.Matches(@"Audio: play Sound/4301/Woman/(Small|Big)/\d+ ", screen);
-        Assert.Matches(@"Audio: play Sound/0000/Woman/(Small|Big)/\d+ ", screen);
+        Assert.Matches(@"Audio: play Sound/0000/Man/(Small|Big)/\d+ ", screen);
     }
 
     [Fact]
