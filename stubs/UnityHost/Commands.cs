@@ -16,13 +16,13 @@ namespace UnityHost
     {
         public static readonly string[] Help =
         {
-            "show [path]             the active hierarchy (path [components] texts, input text, button/toggle state), the GUI of the last OnGUI, the log since the last show",
+            "show [path]             the active hierarchy (path [components] texts, input text, button/toggle state, a turned object's local rotation), the GUI of the last OnGUI, the log since the last show",
             "click <path|label>      presses the UI object at path (Button onClick, Toggle flip, pointer click); with no such object, the next GUI.Button/Toggle with that text",
             "type <path|n> <text>    sets the InputField at path; with a number, GUI.TextField number n (screen order in a frame)",
             "call <Type>.<Method> [args]  a public method on the live component of that type, or a static one (args: \"quoted\" for spaces, a,b for arrays, null)",
             "add <Type>              a new GameObject carrying that component, with the scene's deserialisation defaults",
             "drag <path> <target path> | drag <path> <dx> <dy>   drags the object (a hand card) onto another or by screen pixels",
-            "hover <path>            the pointer over the object (pointer enter, OnMouseEnter: hints)",
+            "hover <path>            the pointer moves over the object (at its screen point; pointer exit, OnMouseExit from the last one; pointer enter, OnMouseEnter: hints)",
             "key <KeyCode>           the key down for a frame, then up",
             "wait <seconds>          runs frames for that long before the next command",
             "quit                    OnApplicationQuit, then exit",
@@ -177,6 +177,11 @@ namespace UnityHost
                 sb.Append("  ").Append(ui);
             }
             sb.Append(animator);
+            Vector3 turn = go.transform.localEulerAngles;
+            if (Turned(turn.x) || Turned(turn.y) || Turned(turn.z))
+            {
+                sb.Append(" rotation (" + string.Join(", ", new[] { turn.x, turn.y, turn.z }.Select(a => (int)Math.Round(a))) + ")");
+            }
             sb.AppendLine();
             Transform tr = go.transform;
             for (int i = 0; i < tr.childCount; ++i)
@@ -184,6 +189,11 @@ namespace UnityHost
                 GameObject child = tr.GetChild(i).gameObject;
                 ShowObject(sb, child, path + "/" + Segment(child));
             }
+        }
+
+        static bool Turned(float degrees)
+        {
+            return Math.Abs(Math.IEEERemainder(degrees, 360)) > 0.5;
         }
 
         /// <summary>A project script's public Value (a card's number, a digit sprite's amount), which its look stands for.</summary>
@@ -405,6 +415,9 @@ namespace UnityHost
             Console.WriteLine(UnityUI.Click(go) ? "clicked " + path : "click not taken by " + path + " (the log says why)");
         }
 
+        /// <summary>The object the pointer was last moved over.</summary>
+        static GameObject s_Hovered;
+
         void Hover(string target)
         {
             target = Unquote(target.Trim());
@@ -416,6 +429,14 @@ namespace UnityHost
             }
             HostDriver.Post(() =>
             {
+                if (s_Hovered != null && s_Hovered != go)
+                {
+                    UnityUI.Exit(s_Hovered);
+                    s_Hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+                }
+                s_Hovered = go;
+                Camera cam = Camera.main;
+                UnityRuntime.SetMouse(cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position, false);
                 bool ui = UnityUI.Enter(go);
                 go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
                 Console.WriteLine("pointer over " + PathOf(go) + (ui || HasMessage(go, "OnMouseEnter") ? string.Empty : " (nothing there reacts)"));

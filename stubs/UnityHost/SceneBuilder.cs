@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 using UnityEngine;
 
@@ -107,7 +106,8 @@ namespace UnityHost
             return this;
         }
 
-        /// <summary>The event "Type.member" (field or property, e.g. Button.onClick) at sourcePath calls "Type.Method" at targetPath.</summary>
+        /// <summary>The event "Type.member" (field or property, e.g. Button.onClick) at sourcePath calls "Type.Method" at targetPath: a
+        /// persistent listener, which Instantiate copies ("@prefab/..." paths are inside a prefab).</summary>
         public SceneDef On(string sourcePath, string typeDotMember, string targetPath, string typeDotMethod)
         {
             m_Events.Add(new[] { sourcePath, typeDotMember, targetPath, typeDotMethod });
@@ -519,50 +519,26 @@ namespace UnityHost
                 PropertyInfo pi = sc.GetType().GetProperty(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 ev = pi == null ? null : pi.GetValue(sc);
             }
-            MethodInfo add = ev == null ? null : ev.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == "AddListener" && m.GetParameters().Length == 1);
-            if (add == null)
+            var unityEvent = ev as UnityEngine.Events.UnityEventBase;
+            if (unityEvent == null)
             {
                 Warn("listener " + what + ": no event there");
                 return;
             }
-            Type delegateType = add.GetParameters()[0].ParameterType;
-            string methodName = typeDotMethod.Substring(d2 + 1);
-            Delegate call = MakeCall(delegateType, tc, methodName);
-            if (call == null)
+            if (!UnityRuntime.AddPersistentListener(unityEvent, tc, typeDotMethod.Substring(d2 + 1)))
             {
-                Warn("listener " + what + ": no method that fits " + delegateType.Name);
-                return;
+                Warn("listener " + what + ": no method that fits");
             }
-            add.Invoke(ev, new object[] { call });
         }
 
-        /// <summary>The persistent call: the method taking the event's arguments, or one taking none (as the Inspector allows).</summary>
-        static Delegate MakeCall(Type delegateType, Component target, string methodName)
-        {
-            ParameterInfo[] dps = delegateType.GetMethod("Invoke").GetParameters();
-            Type[] argTypes = dps.Select(p => p.ParameterType).ToArray();
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(methodName, flags | BindingFlags.DeclaredOnly, null, argTypes, null);
-                if (m != null)
-                {
-                    return Delegate.CreateDelegate(delegateType, target, m);
-                }
-                m = t.GetMethod(methodName, flags | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null)
-                {
-                    ParameterExpression[] ps = dps.Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
-                    return Expression.Lambda(delegateType, Expression.Call(Expression.Constant(target), m), ps).Compile();
-                }
-            }
-            return null;
-        }
-
-        /// <summary>A scene-relative path; objects that deserialisation made are found too.</summary>
+        /// <summary>A scene-relative path ("@prefab/..." inside a prefab); objects that deserialisation made are found too.</summary>
         GameObject FindIn(string path)
         {
+            Placed prefab = m_Placed.FirstOrDefault(p => p.Node.PrefabPath != null && (path == p.Path || path.StartsWith(p.Path + "/")));
+            if (prefab != null)
+            {
+                return Walk(prefab.Go.transform, path.Substring(prefab.Path.Length).Split('/', StringSplitOptions.RemoveEmptyEntries), 0);
+            }
             string[] parts = path.Split('/');
             foreach (GameObject root in m_RootObjects)
             {
@@ -570,26 +546,31 @@ namespace UnityHost
                 {
                     continue;
                 }
-                Transform t = root.transform;
-                for (int i = 1; i < parts.Length && t != null; ++i)
+                GameObject found = Walk(root.transform, parts, 1);
+                if (found != null)
                 {
-                    Transform next = null;
-                    for (int k = 0; k < t.childCount; ++k)
-                    {
-                        if (t.GetChild(k).gameObject.name == parts[i])
-                        {
-                            next = t.GetChild(k);
-                            break;
-                        }
-                    }
-                    t = next;
-                }
-                if (t != null)
-                {
-                    return t.gameObject;
+                    return found;
                 }
             }
             return null;
+        }
+
+        static GameObject Walk(Transform t, string[] parts, int from)
+        {
+            for (int i = from; i < parts.Length && t != null; ++i)
+            {
+                Transform next = null;
+                for (int k = 0; k < t.childCount; ++k)
+                {
+                    if (t.GetChild(k).gameObject.name == parts[i])
+                    {
+                        next = t.GetChild(k);
+                        break;
+                    }
+                }
+                t = next;
+            }
+            return t == null ? null : t.gameObject;
         }
 
         // ------------------------------------------------------------------ reflection helpers

@@ -156,6 +156,15 @@ namespace UnityHost
                  .Default("GameModel.RoomBalance.textLoserColor", t => new List<Color> { Color.white, Color.gray })
                  .Default("UnityEngine.MeshRenderer.sharedMaterials", t => SceneDef.AssetList(t, new[] { "Materials/Default" }));
 
+            // the card-list prefab that the eat and bi popups clone per shape (its CardList and Toggle children): the toggle's
+            // change reaches its SelectableCardList, the prefab's own link
+            scene.Prefab(Node.Prefab("SelectableCardList", "SelectableCardList"))
+                 .On("@SelectableCardList/Toggle", "Toggle.onValueChanged", "@SelectableCardList", "SelectableCardList.OnSelectChanged");
+            foreach (string popup in new[] { "EatPopup", "MatchPopup1", "MatchPopup2" })
+            {
+                scene.Wire("EatMatchPop/" + popup, "EatMatchPopup.CardListPrefab", "@SelectableCardList");
+            }
+
             // the deal machine sits on the table's object with the seats (Test.cs takes both from one object)
             scene.Wire("GameOverLayer", "GameOverLayer.PlayerManager", "RoomPlayerMgr")
                  .Wire("GameOverLayer", "GameOverLayer.DealCardMachine", "RoomPlayerMgr")

@@ -85,6 +85,7 @@ public class RoomTests : IDisposable
     [Fact]
     public void J7_DealKanDiscardByClickWinOffer()
     {
+        Table.ActionMs = 30000;     // the eat offer waits for the client, which shows it after the other seats' turns
         using var server = new GameServerRun();
         Table table = null;
         var clicks = new List<string>();
@@ -94,18 +95,30 @@ public class RoomTests : IDisposable
             clicks.Add("click OperationBar/BtnWin");
             clicks.Add("wait 0.4");
         }
-        var screen = Run(server, "j7", async t => { table = t; t.WinOffer = true; await HandOver(t); },
+        const string melds = "RoomPlayerMgr/stBottom/PutCardRoot";
+        // the win is offered once the eat is past (the first discard, at about 11 s, leads to the eat offer)
+        var screen = Run(server, "j7", async t => { table = t; await Task.Delay(22000); t.WinOffer = true; await HandOver(t); },
             new[] { "wait 9", "show RoomPlayerMgr/stBottom", "click RoomPlayerMgr/stBottom/SortButton",
                 "drag \"RoomPlayerMgr/stBottom/HandCardList/New Game Object#8/ScripCard(Clone)\" \"RoomPlayerMgr/stBottom/HandCardList/New Game Object#6\"",
-                "wait 0.5", "show RoomPlayerMgr/stBottom/HandCardList" }.Concat(clicks).Append("show RoomPlayerMgr/WinCardTitle").ToArray());
+                "wait 0.5", "show RoomPlayerMgr/stBottom/HandCardList",
+                "click \"RoomPlayerMgr/stBottom/HandCardList/New Game Object#5/ScripCard(Clone)\"", "wait 14",
+                "click OperationBar/BtnEat", "wait 0.5", "click EatMatchPop/EatPopup/ListGroup/SelectableCardList(Clone)/Toggle", "wait 3",
+                "hover RoomPlayerMgr/WeiCardsShower", "wait 1", "show " + melds, "hover RoomPlayerMgr/stBottom/SortButton", "wait 1", "show " + melds }
+                .Concat(clicks).Append("show RoomPlayerMgr/WinCardTitle").ToArray());
         var pages = screen.Split("> show");
         // the kan of 小四 lies in the meld area, out of the hand; the seat's countdown runs
         Assert.Contains("stBottom/PutCardRoot/New Game Object/ScripCard(Clone)#2 [ScripCardSprite, BumpDirection] ScripCardSprite.Value=4", pages[1]);
         Assert.Contains("stBottom/CountDownRoot/CountDown/CountDownText [Text]  Text \"5", pages[1]);
         // dragged 小一 onto the 小二 column
         Assert.Contains("New Game Object#6/ScripCard(Clone)#1", pages[2]);
+        // 大四 drawn, eaten as 大三-大四-大五 by its shape's toggle in the popup, and laid as a meld
+        Assert.Contains("cardNo:scDa_4 eatType:etMiddle", pages[3]);
+        Assert.Contains(melds + "/New Game Object#1/ScripCard(Clone)#2 [ScripCardSprite, BumpDirection] ScripCardSprite.Value=14", pages[3]);
+        // the pointer over the melds turns the hidden kan face up (as the shown melds lie), and back when it leaves
+        Assert.Contains(melds + "/New Game Object/ScripCard(Clone)#2 [ScripCardSprite, BumpDirection] ScripCardSprite.Value=4 rotation (0, 180, 0)", pages[3]);
+        Assert.DoesNotContain("Value=4 rotation", pages[4]);
         // discarded by a click on its turn; won on the offer
-        Assert.Contains("request out card", pages[3]);
+        Assert.Contains("request out card", pages[5]);
         Assert.Contains("Audio: play m_CardSortClip", pages[2]);
         Assert.StartsWith("j7 胡牌", table.LastWin);
         Assert.DoesNotContain("Exception", screen);

@@ -311,6 +311,12 @@ namespace UnityEngine
             return (T)AddSceneComponent(gameObject, typeof(T));
         }
 
+        /// <summary>A persistent listener of a scene or prefab file (Instantiate copies it); false when no method fits.</summary>
+        public static bool AddPersistentListener(UnityEngine.Events.UnityEventBase ev, Object target, string methodName)
+        {
+            return ev.AddPersistentListener(target, methodName);
+        }
+
         /// <summary>Marks a GameObject (and what is cloned from it) as a placeholder for content src/ doesn't hold.</summary>
         public static void MarkPlaceholder(GameObject gameObject) { gameObject.m_IsPlaceholder = true; }
 

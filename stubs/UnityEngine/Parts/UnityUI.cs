@@ -82,12 +82,15 @@ namespace UnityEngine
                 return false;
             }
             PointerEventData data = Pointer(go);
+            // the control's state as the click finds it (the click may hide it, e.g. a popup's choice)
+            GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            Selectable control = clickHandler != null ? clickHandler.GetComponent<Selectable>() : go.GetComponent<Selectable>();
+            bool usable = control == null || (control.IsInteractable() && control.IsActive());
             data.pointerEnter = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
             data.eligibleForClick = true;
             data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler)
                 ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             GameObject up = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-            GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             bool clicked = false;
             if (data.eligibleForClick && clickHandler != null)
             {
@@ -98,8 +101,7 @@ namespace UnityEngine
                 UnityRuntime.Log("UI: nothing at " + PathOf(go) + " takes a click");
                 return false;
             }
-            Selectable control = clickHandler != null ? clickHandler.GetComponent<Selectable>() : go.GetComponent<Selectable>();
-            if (control != null && (!control.IsInteractable() || !control.IsActive()))
+            if (!usable)
             {
                 UnityRuntime.Log("UI: " + PathOf(control.gameObject) + " is not interactable");
                 return false;
