@@ -81,11 +81,11 @@ namespace UnityEngine
                 UnityRuntime.Log("UI: can't click " + PathOf(go) + ": " + blocker);
                 return false;
             }
-            // whether the control takes the click is read before it runs: its handler may hide or disable it
+            PointerEventData data = Pointer(go);
+            // the control's state as the click finds it (the click may hide it, e.g. a popup's choice)
             GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             Selectable control = clickHandler != null ? clickHandler.GetComponent<Selectable>() : go.GetComponent<Selectable>();
-            bool refused = control != null && (!control.IsInteractable() || !control.IsActive());
-            PointerEventData data = Pointer(go);
+            bool usable = control == null || (control.IsInteractable() && control.IsActive());
             data.pointerEnter = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
             data.eligibleForClick = true;
             data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler)
@@ -101,7 +101,7 @@ namespace UnityEngine
                 UnityRuntime.Log("UI: nothing at " + PathOf(go) + " takes a click");
                 return false;
             }
-            if (refused)
+            if (!usable)
             {
                 UnityRuntime.Log("UI: " + PathOf(control.gameObject) + " is not interactable");
                 return false;
