@@ -215,8 +215,11 @@ public class AIConfigsDatasMgr
                     if (cfgs.name != string.Empty)
                     {
                         string keyName = cfgs.name.ToLower();
+                        if (m_AIPlayersCfgs.ContainsKey(keyName) == false)
+                        {
+                            m_AIPlayersCfgsKeys.Add(keyName);
+                        }
                         m_AIPlayersCfgs[keyName] = cfgs;
-                        m_AIPlayersCfgsKeys.Add(keyName);
                     }
                 }
             }

@@ -36,4 +36,16 @@ public class AIConfigsTests
         Assert.Equal(1, AIConfigsDatasMgr.getAICfgsCount());
         Assert.False(AIConfigsDatasMgr.getAICfgsByIdx(1, out _));
     }
+
+    [Fact]
+    public void Read_NamesDifferingInCaseOnly_AreOneProfile()
+    {
+        var data = Directory.CreateTempSubdirectory("aicfgs-").FullName;
+        UnityEngine.UnityRuntime.DataPath = data;
+        File.WriteAllText(Path.Combine(data, "AIConfigs.txt"), "[{\"name\":\"Ann\"},{\"name\":\"ann\"}]");
+        AIConfigsDatasMgr.readAICfgs();
+        Assert.Equal(1, AIConfigsDatasMgr.getAICfgsCount());
+        AIConfigsDatasMgr.deleteAICfgs(0, out _);
+        Assert.False(AIConfigsDatasMgr.getAICfgsByIdx(0, out _));
+    }
 }
