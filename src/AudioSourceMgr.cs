@@ -141,7 +141,7 @@ public class AudioSourceMgr : MonoBehaviour, IAudioSource
         if (!g_IsDone)
         {
             g_SourceMsg = (AudioSourceMgr)FindObjectOfType(typeof(AudioSourceMgr));
-            g_IsDone = true;
+            g_IsDone = g_SourceMsg != null;
         }
 
         return g_SourceMsg;
