@@ -29,6 +29,7 @@ public class CardListAddEffect : MonoBehaviour
         }
 
         m_CurrentEffect = effect;
+        isShowing = false;
     }
 
     void Update()
@@ -40,7 +41,7 @@ public class CardListAddEffect : MonoBehaviour
                 m_CurrentEffect.gameObject.SetActive(false);
                 isShowing = false;
             }
-            else if (delayTime > 0)
+            else if (delayTime >= 0)
             {
                 delayTime -= Time.deltaTime;
                 if(delayTime < 0)
