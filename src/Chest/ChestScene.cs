@@ -235,8 +235,8 @@ namespace Chest
             m_MouseEnable = false;
 
             // Marks the bubble busy, so any hint shown during the animation only updates the text
-            // instead of opening the bubble. The old flag is restored before this task's hint
-            // opens.
+            // instead of opening the bubble. The old flag is restored, unless the earlier bubble
+            // closed meanwhile, before this task's hint opens.
             bool tmpIsHintShowing = m_isHintShowing;
             m_isHintShowing = true;
 
@@ -244,7 +244,8 @@ namespace Chest
 
             yield return new WaitForSeconds(NewTaskTimes);
 
-            m_isHintShowing = tmpIsHintShowing;
+            if (m_isHintShowing)
+                m_isHintShowing = tmpIsHintShowing;
             ShowHintInfo(hintInfo);
 
             // A new task starts with no progress text, which also hides the progress group.
