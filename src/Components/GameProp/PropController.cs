@@ -116,7 +116,7 @@ namespace Components.GameProp
 			{
 				// Handlers are removed at once because Destroy is deferred to the end of the
 				// frame, and messages could otherwise still reach this object.
-				g_Controller.clearAllRegisterProc();
+				g_Controller.setDispatcher(null);
 				Destroy(g_Controller.gameObject);
 				g_Controller = null;
 			}
