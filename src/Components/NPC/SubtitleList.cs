@@ -91,7 +91,7 @@ namespace Components.NPC
         /// Reads the value between = and ]. For "Hi[interval=2]" the marker starts at 2, the value
         /// at 12 and ] is at 13, so the length is 1 and the value is "2". On success it flushes the
         /// text before the marker, adds a pause and moves startIndex past ]. An empty or
-        /// non-numeric value, parsed with the current culture, returns false and changes nothing.
+        /// non-numeric value, parsed with the invariant culture, returns false and changes nothing.
         /// </summary>
         private bool addIntervalPart(string fullText, ref int startIndex, int intervalStart, int intervalEnd)
         {
@@ -101,7 +101,7 @@ namespace Components.NPC
             {
                 string valueText = fullText.Substring(intervalValueStart, leng);
                 float interval;
-                if (float.TryParse(valueText, out interval))
+                if (float.TryParse(valueText, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out interval))
                 {
                     addTextPart(fullText, ref startIndex, intervalStart - 1);
                     addPart(false, interval, string.Empty);
