@@ -333,7 +333,7 @@ namespace Components.Register
 
             TCodeData data = new TCodeData();
             data.code = text;
-            data.token = m_Data.token;
+            data.token = m_Data != null ? m_Data.token : string.Empty;
             m_Action(data, VerifyResultAction);
         }
 
@@ -744,6 +744,8 @@ namespace Components.Register
             }
 
             GenericResult<bool, GenericError>.ToObject(www.text, ref data.message, out data.valid);
+            www.Dispose();
+            www = null;
 
             if (verfyAction != null && m_transactionId.GetSectionId(csCheckVercode) == sectionId)
             {
