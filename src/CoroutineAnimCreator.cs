@@ -59,7 +59,7 @@ class CoroutineAnimCreator
         {
             yield return null;
             
-            obj.localRotation = Quaternion.Lerp(fromRot, toRot, progress);
+            obj.localRotation = Quaternion.Lerp(fromRot, toRot, curve.Evaluate(progress));
             progress = (Time.realtimeSinceStartup - timeStart) / duration;
         }
 
