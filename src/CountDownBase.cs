@@ -44,6 +44,7 @@ public class CountDownBase : MonoBehaviour
         {
             StopCoroutine(m_timeDownCoroutine);
         }
+        m_isWarning = false;
         m_timeDownCoroutine = StartCoroutine(CountDownHelper.CountDownCoroutine(seconds, TickDuration, OnTimer));
     }
     
@@ -72,7 +73,7 @@ public class CountDownBase : MonoBehaviour
     /// </summary>
     protected virtual void OnWarnTime(bool firstWarn)
     {
-        if (!firstWarn)
+        if (firstWarn)
         {
             OnCountDownEvent.Invoke(EventType.Warning);
           
