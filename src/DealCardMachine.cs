@@ -68,7 +68,7 @@ public class DealCardMachine : MonoBehaviour
         dealCard.Value = (int) cardNo;
         dealCardLayer.AddCard(dealCard, false);
         dealCardLayer.UpdateChildrenTransform(anim);
-        if (m_RunAnim)
+        if (anim)
         {
             AudioSourceMgr.instance().playGetCard();
             StartCoroutine(CoroutineAnimCreator.RotationToTarget(dealCard.transform, dealCardLayer.CardFlyTime, Vector3.zero, null, callback));
