@@ -231,11 +231,14 @@ namespace GameBase
 
 				try
 				{
-					Process.Start( startInfo ) ;
+					using( Process startedProcess = Process.Start( startInfo ) )
+					{
+					}
 				}
 				catch( Exception ex )
 				{
 					TextLog.writeLine( TLogType.ltException, ex.Message );
+					return false;
 				}
 				
 				return ApplicationEntry.testSharedMemoryReaded( validFileName );
