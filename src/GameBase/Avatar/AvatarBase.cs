@@ -27,6 +27,8 @@ namespace GameBase.Avatar
 
         protected TAvatarType m_AvatarType = new TAvatarType();
 
+        private Mesh m_CombinedMesh;
+
         #endregion
 
         #region 内部函数操作
@@ -91,7 +93,12 @@ namespace GameBase.Avatar
             }
 
             SkinnedMeshRenderer skinnedMesh = m_Character.GetComponent<SkinnedMeshRenderer>();
-            skinnedMesh.sharedMesh = new Mesh();
+            if (m_CombinedMesh != null)
+            {
+                UnityEngine.Object.Destroy(m_CombinedMesh);
+            }
+            m_CombinedMesh = new Mesh();
+            skinnedMesh.sharedMesh = m_CombinedMesh;
             skinnedMesh.sharedMesh.CombineMeshes(combineInstances.ToArray(), false, false);
             skinnedMesh.sharedMesh.RecalculateNormals();
             skinnedMesh.sharedMesh.Optimize();
