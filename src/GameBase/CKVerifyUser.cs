@@ -148,6 +148,10 @@ namespace GameBase
                     if (tokenValueSeparatorIndex >= 0)
                     {
                         int tokenPairSeparatorIndex = cookieString.IndexOf(csTokenPairSeparator, tokenValueSeparatorIndex + csTokenPairSeparator.Length);
+                        if (tokenPairSeparatorIndex < 0)
+                        {
+                            tokenPairSeparatorIndex = cookieString.Length;
+                        }
                         if (tokenPairSeparatorIndex >= 0)
                         {
                             token = cookieString.Substring(tokenValueSeparatorIndex + 1, tokenPairSeparatorIndex - tokenValueSeparatorIndex - 1);
