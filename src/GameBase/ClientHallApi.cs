@@ -30,6 +30,7 @@ namespace GameBase {
             m_SrcName = src.m_SrcName;
             m_DestName = src.m_DestName;
             m_Content = src.m_Content;
+            m_SrcSeatIndex = src.m_SrcSeatIndex;
             m_Type = src.m_Type;
             m_ReceivedTimeTicks = src.m_ReceivedTimeTicks;
         }
