@@ -124,6 +124,10 @@ namespace GameBase
         
         public void RetainBlockCount(TChannel channel)
         {
+			if (!m_ChannelType.ContainsKey(channel))
+			{
+				m_ChannelType[channel] = 0;
+			}
 			m_ChannelType[channel]++;
 
             TextLog.writeLineWithParams(TLogType.ltAssert, "RetainBlockCount: {0}, {1}", new object[]{channel, m_ChannelType[channel]});
