@@ -418,7 +418,9 @@ namespace GameBase.EngineImport {
 					int cardSpritePos = indexOfCardSprite(cards[i]);
 					if (cardSpritePos != -1) {
 						m_CardSpritesList[cardSpritePos].isSelected = true;
-						m_SelectedCardList.Add(cards[i]);
+						if (!m_SelectedCardList.Contains(cards[i])) {
+							m_SelectedCardList.Add(cards[i]);
+						}
 					}
 				}
 			}
