@@ -130,6 +130,9 @@ namespace GameBase.EngineImport {
 		/// <param name="isCanOperation"></param>
 		public void setIsCardListCanOperation(bool isCanOperation) {
 			m_IsCanOperation = isCanOperation;
+			for (int i = 0; i < m_CardSpritesList.Count; i++) {
+				m_CardSpritesList[i].isCanOperation = isCanOperation;
+			}
 		}
 
 		/// <summary>
