@@ -39,7 +39,7 @@ namespace GameBase
             }
             m_CommDataBase.m_ChatList.add(chatInfo);
             bool isSrcPlayer = true;
-            if(ct == TChatType.ctSystem)
+            if(ct != TChatType.ctSystem)
             {
                 isSrcPlayer = !m_CommDataBase.getIsViewer(chatInfo.m_SrcSeatIndex);
             }
@@ -344,7 +344,7 @@ namespace GameBase
             int remainMiliscond = (int)SysImport.ticksRoundToMilliseconds((DateTime.Now.Ticks - receivedTimeTicks));
             for (int i = 0; i < seatCount; ++i)
             {
-                int idx = i * TOnlineGameInfos.instance().minPlayerCount;
+                int idx = i * 3;
                 int seatIdx = Int32.Parse(strList[3 + idx]);
                 if (seatIdx >= 0 && seatIdx < TOnlineGameInfos.instance().minPlayerCount)
                 {
