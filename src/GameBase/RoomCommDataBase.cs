@@ -205,6 +205,7 @@ namespace GameBase
                     m_JoinedPlayerIdxsDic.Remove(oldSeatIdx);
                     m_JoinedPlayerIdxsDic[newSeatIdx] = value;
                 }
+                return true;
             }
             return false;
         }
