@@ -364,7 +364,8 @@ namespace GameBase
         {
             if (m_RoomCommBase != null)
             {
-                return (TGameRoomCharacter)m_RoomCommBase.refDataBase.getPlayerInfoBySeatIdx(seatIdx).deepCopy();
+                TGameRoomCharacter player = m_RoomCommBase.refDataBase.getPlayerInfoBySeatIdx(seatIdx);
+                return player == null ? null : (TGameRoomCharacter)player.deepCopy();
             }
             return null;
         }
