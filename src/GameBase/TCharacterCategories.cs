@@ -357,7 +357,10 @@ namespace GameBase
                             List<string> matList = categories.m_MaterialsMap[meshId];
                             if (se.materials != null && se.materials.Length > 0)
                             {
-                                matList.AddRange(se.materials);
+                                foreach (string mat in se.materials)
+                                {
+                                    matList.Add(mat.ToLower());
+                                }
                             }
                         }
                         categories.sort();
