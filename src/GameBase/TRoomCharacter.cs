@@ -25,7 +25,8 @@ namespace GameBase
                 }
                 else
                 {
-                    roomChr = (TRoomCharacter)deepCopy();
+                    roomChr = new TRoomCharacter();
+                    roomChr.restoreInfo(this);
                 }
                 base.assign(src);
                 restoreInfo(roomChr);
