@@ -39,10 +39,12 @@ namespace GameModel
         {
             base.RemoveAllMsgProcs();
             
+            RemoveMsgProc(TGameCommonMsgType.sg_Begin_Play);
             RemoveMsgProc(TGameCommonMsgType.sg_Pai_Pu);
             RemoveMsgProc(TGameCommonMsgType.sg_Hit_ActivePlayer);
             RemoveMsgProc(TGameCommonMsgType.sg_Win_Balance);
             RemoveMsgProc(TGameCommonMsgType.sg_Win_MoneyChange);
+            RemoveMsgProc("<sh_PaiJu_SvMoney>");
         }
 
         /// <summary>
