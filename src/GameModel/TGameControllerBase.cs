@@ -27,14 +27,20 @@ namespace GameModel
 
 		void IGameCommBaseDelegate.didReceivedHitActivePlayer(int seatIndex)
 		{
-			m_GameModelScene.didReceivedHitActivePlayer(seatIndex);
+			if (m_GameModelScene != null)
+			{
+				m_GameModelScene.didReceivedHitActivePlayer(seatIndex);
+			}
 		}
 
 		void IGameCommBaseDelegate.didReceivedBalance()
 		{
 			// The scene hears of settlement while IsGameStarted is still true; only then is the
 			// flag cleared.
-			m_GameModelScene.didReceivedBalance();
+			if (m_GameModelScene != null)
+			{
+				m_GameModelScene.didReceivedBalance();
+			}
 			m_GameData.IsGameStarted = false;
 		}
 
