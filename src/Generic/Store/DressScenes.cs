@@ -301,11 +301,14 @@ namespace Generic.Store
                         m_DressObjects[i].refCharacter.GetComponent<SkinnedMeshRenderer>().enabled = m_PageVisible;
 
                     initCharacter(m_DressObjects[i], false);
-                    Vector3 objPosition = m_DressObjects[i].transform.position;
-                    Vector3 commodityPosition = m_DressObjects[i].refCharacter.renderer.bounds.center;
-                    Vector3 delta = objPosition - commodityPosition;
-                    delta.x = delta.z = 0f;
-                    m_DressObjects[i].transform.position += delta;
+                    if (m_DressObjects[i].refCharacter != null)
+                    {
+                        Vector3 objPosition = m_DressObjects[i].transform.position;
+                        Vector3 commodityPosition = m_DressObjects[i].refCharacter.renderer.bounds.center;
+                        Vector3 delta = objPosition - commodityPosition;
+                        delta.x = delta.z = 0f;
+                        m_DressObjects[i].transform.position += delta;
+                    }
 
                     if (SysImport.strIsEqualIgnoreCase(currenItem.combineId, prop.AvatarItem.combineId))
                         selectedIndex = i;
