@@ -134,7 +134,15 @@ public class HandCardDragManager : MonoBehaviour {
 
             if (m_isInsert == false)
             {
-                m_HandCardList.Cards[m_targetIndex].AddCard(card, true);
+                var addedList = m_HandCardList.Cards[m_targetIndex];
+                addedList.AddCard(card, true);
+                if (addedList.CardCount > 2 && CardHelper.IsListContentAllEqual(addedList))
+                {
+                    foreach (var d in addedList.Cards)
+                    {
+                        d.Drag -= OnDragCard;
+                    }
+                }
             }
             else
             {
@@ -251,7 +259,7 @@ public class HandCardDragManager : MonoBehaviour {
 
     private CardSpriteBase m_dragingCard;
     private int m_sourceIndex;
-    private int m_targetIndex;
+    private int m_targetIndex = -1;
     private bool m_isInsert;
 
     private void StartDrag(CardSpriteBase card)
