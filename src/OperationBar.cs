@@ -54,6 +54,10 @@ public class OperationBar : MonoBehaviour
         BtnWin.interactable = win;
         BtnCancle.interactable = cancle;
         //启动倒计时
+        if (m_timeDown != null)
+        {
+            StopCoroutine(m_timeDown);
+        }
         m_timeDown = CountDownHelper.StartCountDown(this, time, 0.1f, CountDownCallback);
         // Reset on each show so the beep schedule starts again from WarnTime.
         m_nextWarnTime = WarnTime;
