@@ -121,6 +121,8 @@ public class PlayerArchiveMgr
         if (itemChr == null)
         {
             itemChr = new TPlayerArchiveItem();
+            itemChr.playerName = user;
+            setPlayerArchive(user, itemChr);
         }
         itemChr.LastLogonServerName = serverName;
         save();
@@ -137,6 +139,8 @@ public class PlayerArchiveMgr
         if (itemChr == null)
         {
             itemChr = new TPlayerArchiveItem();
+            itemChr.playerName = user;
+            setPlayerArchive(user.ToLower(), itemChr);
         }
         if (!itemChr.PlayerGuideShowTimes.ContainsKey(guideStepName))
         {
@@ -222,6 +226,7 @@ public class PlayerArchiveMgr
         if (itemChr == null)
         {
             itemChr = new TPlayerArchiveItem();
+            itemChr.playerName = playerName;
         }
         TCharacterBase chr = itemChr.getPlayerInfos();
         chr.m_Chip = chips;
@@ -239,6 +244,7 @@ public class PlayerArchiveMgr
         if (itemChr == null)
         {
             itemChr = new TPlayerArchiveItem();
+            itemChr.playerName = playerName;
         }
         TCharacterBase chr = itemChr.getPlayerInfos();
         
