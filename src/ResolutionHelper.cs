@@ -18,7 +18,8 @@ public class ResolutionHelper : MonoBehaviour {
     }
     void OnEnable()
     {
-        m_lastResolution = Screen.currentResolution;
+        m_lastResolution.width = Screen.width;
+        m_lastResolution.height = Screen.height;
         this.StartCoroutine(CheckResolutionChange());
     }
     IEnumerator CheckResolutionChange()
@@ -26,7 +27,7 @@ public class ResolutionHelper : MonoBehaviour {
         while (true)
         {
             yield return new WaitForSeconds(1f / CheckRate);
-            if (this.m_lastResolution.width != Screen.currentResolution.width || this.m_lastResolution.height != Screen.currentResolution.height)
+            if (this.m_lastResolution.width != Screen.width || this.m_lastResolution.height != Screen.height)
             {
                 this.ResolutionChange();
             }
@@ -35,13 +36,19 @@ public class ResolutionHelper : MonoBehaviour {
 
     void ResolutionChange()
     {
-        m_lastResolution = Screen.currentResolution;
+        m_lastResolution.width = Screen.width;
+        m_lastResolution.height = Screen.height;
         this.ResolutionChanged.Invoke();
+    }
+    private IEnumerator ResolutionChangeAfterFrame()
+    {
+        yield return null;
+        this.ResolutionChange();
     }
     public void SetResolution(int width,int height)
     {
         Screen.SetResolution(width, height, Screen.fullScreen, Screen.currentResolution.refreshRate);
-        this.ResolutionChange();
+        this.StartCoroutine(ResolutionChangeAfterFrame());
     }
     public bool FullScreen
     {
