@@ -112,7 +112,10 @@ public class RoomPlayerInfoSprite : MonoBehaviour {
         textMoney.ClearValue();
         textGrade.text = string.Empty;
         ExpProgerss.fillAmount = 0;
-        curExp.text = string.Empty;
+        if (curExp != null)
+        {
+            curExp.text = string.Empty;
+        }
     }
 
     public IEnumerator PlayGradeExpAnimation(TGrade oldGrade, TGrade newGrade)
