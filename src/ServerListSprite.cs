@@ -61,6 +61,7 @@ public class ServerListSprite : MonoBehaviour {
         this.m_ServerInfoList = infos;
         this.m_LastLogonServerName = lastLogonServerName;
         this.m_ServerInfoList.Sort(new CompareServerInfo());
+        this.m_CurPageIndex = Mathf.Min(this.m_CurPageIndex, Mathf.Max(0, (this.m_ServerInfoList.Count - 1) / csMaxCellCountPerPage));
         
         this.UpdatePageButton();
         this.UpdateServerInfo(this.m_CurPageIndex);
@@ -87,16 +88,19 @@ public class ServerListSprite : MonoBehaviour {
 
     private ServerInfoSprite GetServerInfoSprite(ulong multiple, ref int intermediateIndex)
     {
-        if (CompareMultiple(multiple,0))
+        if (CompareMultiple(multiple,0) && !this.ServerInfoSpriteList[0].gameObject.activeSelf)
         {
             return this.ServerInfoSpriteList[0];
         }
-        if (CompareMultiple(multiple,this.m_ServerInfoList.Count - 1))
+        if (CompareMultiple(multiple,this.m_ServerInfoList.Count - 1) && !this.ServerInfoSpriteList[this.ServerInfoSpriteList.Count - 1].gameObject.activeSelf)
         {
             return this.ServerInfoSpriteList[this.ServerInfoSpriteList.Count - 1];
         }
 
-        ++intermediateIndex;
+        do
+        {
+            intermediateIndex = (intermediateIndex + 1) % this.ServerInfoSpriteList.Count;
+        } while (this.ServerInfoSpriteList[intermediateIndex].gameObject.activeSelf);
         return this.ServerInfoSpriteList[intermediateIndex];
     }
 

@@ -28,4 +28,18 @@ public class ServerListTests
         Assert.Contains(server.Server.Halls[0].Sessions, s => s.Name == "alice");
         Assert.DoesNotContain("click not taken", screen);   // BtnNextPage hides itself
     }
+
+    [Fact]
+    public void MiddlePage_SixHallsWithoutTheFirstOrLast_FillSixCells()
+    {
+        using var server = new GameServerRun(hallCount: 14);
+        server.AddPlayer("alice", "secret");
+        using var host = new HostRun(server);
+        var screen = host.Run(SignInTests.Login.Concat(new[]
+        {
+            "click ServerScene/ServerListSprite/BtnNextPage", "wait 0.2", "show",
+        }).ToArray());
+        var page = screen.Split("> show")[2];
+        for (int i = 0; i < 6; i++) Assert.Contains($"Server{i}/ServerName [Text]  Text \"", page);
+    }
 }
