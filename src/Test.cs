@@ -99,7 +99,7 @@ public class Test : MonoBehaviour
             huxi.HuXiCount = 5;
             huxi.Money = 5000;
         }
-        if (Input.GetKey(KeyCode.W))//玩家显示胡牌
+        if (Input.GetKey(KeyCode.W) && eatCardList.Count >= 2)//玩家显示胡牌
         {
             var machine = GetComponent<DealCardMachine>();//处理发牌
             RoomPlayerManager rpm = GetComponent<RoomPlayerManager>();
