@@ -45,7 +45,7 @@ namespace Components.CreateAvatar
             {
                 g_SourceMsg =
                     (CreateAvatarAudioSources) FindObjectOfType(typeof (CreateAvatarAudioSources));
-                g_IsDone = true;
+                g_IsDone = g_SourceMsg != null;
             }
 
             return g_SourceMsg;
