@@ -253,7 +253,7 @@ public static class GameImport
                 {
                     string strVal = strAngles[i].Trim();
                     float f = 0.0f;
-                    if (float.TryParse(strVal, out f))
+                    if (float.TryParse(strVal, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out f))
                     {
                         refData[i] = f;
                     }

@@ -64,7 +64,7 @@ public class TPlayingAnimationParams : TAvatarAnimationParamsBase
             foreach (string s in magicTimes)
             {
                 float magicTime = 0.0f;
-                if (float.TryParse(s.Trim(), out magicTime))
+                if (float.TryParse(s.Trim(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out magicTime))
                 {
                     this.magicTimes.Add(magicTime);
                 }

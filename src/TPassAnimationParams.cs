@@ -53,7 +53,7 @@ public class TPassAnimationParams : TAvatarAnimationParamsBase
                 break;
 
             case PassTimePrefix:
-                float.TryParse(strData, out tapTableSec);
+                float.TryParse(strData, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tapTableSec);
                 break;
         }
     }

@@ -190,7 +190,7 @@ namespace Generic.Store
 				try
 				{
 					TDressExtraData values = LitJson.JsonMapper.ToObject<TDressExtraData>(strJson);
-					float.TryParse(values.version, out m_Version);
+					float.TryParse(values.version, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out m_Version);
 					
 					foreach(DressExtraInfo val in values.props)
 					{
