@@ -276,7 +276,7 @@ namespace Components.GameProp
         {
             PropAudioManager.CreateInstance().PlayClicked();
             m_IsDetailInfo = !m_IsDetailInfo;
-            StateAnimator.SetInteger("DetailState", (!m_IsDetailInfo) ? 2 : 1);
+            StateAnimator.SetInteger(csDetailState, (!m_IsDetailInfo) ? 2 : 1);
             if (m_IsDetailInfo)
             {
                 m_RemainingTime = csDetailInfoTime;
@@ -320,9 +320,9 @@ namespace Components.GameProp
         /// </summary>
         private void updateCoolDownTime(TEquipedPropStatus statusInfo)
         {
-            bool flag = statusInfo.status == TEquipedStatus.esReady || statusInfo.status == TEquipedStatus.esActivity || statusInfo.status == TEquipedStatus.esCd;
-            CoolDownTime.gameObject.SetActive(flag);
-            if (flag)
+            bool showTimer = statusInfo.status == TEquipedStatus.esReady || statusInfo.status == TEquipedStatus.esActivity || statusInfo.status == TEquipedStatus.esCd;
+            CoolDownTime.gameObject.SetActive(showTimer);
+            if (showTimer)
             {
                 CoolDownTime.CoolDown(statusInfo.remain);
             }
@@ -366,14 +366,14 @@ namespace Components.GameProp
         /// </summary>
         private GameObject createEffect(GameObject effectPrefab)
         {
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(effectPrefab);
-            Transform component = gameObject.GetComponent<Transform>();
-            UnityImport.SetLayer(component, base.gameObject.layer);
-            RectTransform component2 = EffectBack.GetComponent<RectTransform>();
-            component.SetParent(component2);
-            component.localScale = Vector3.one;
-            component.localPosition = Vector3.zero;
-            return gameObject;
+            GameObject effectObject = (GameObject)UnityEngine.Object.Instantiate(effectPrefab);
+            Transform effectTransform = effectObject.GetComponent<Transform>();
+            UnityImport.SetLayer(effectTransform, base.gameObject.layer);
+            RectTransform effectParent = EffectBack.GetComponent<RectTransform>();
+            effectTransform.SetParent(effectParent);
+            effectTransform.localScale = Vector3.one;
+            effectTransform.localPosition = Vector3.zero;
+            return effectObject;
         }
 
         /// <summary>
@@ -455,19 +455,18 @@ namespace Components.GameProp
         /// </summary>
         private void OnReceivedStatus(TEquipedPropStatus statusInfo)
         {
-            bool flag = !(m_StatusInfo.status == statusInfo.status);
+            bool statusChanged = !(m_StatusInfo.status == statusInfo.status);
             m_StatusInfo = statusInfo;
             ImageStatus.sprite = StatusSprites[(int)statusInfo.status];
-            GameObject gameObject = GuideText.transform.parent.gameObject;
-            gameObject.SetActive(statusInfo.status == TEquipedStatus.esReady);
+            GameObject guideObject = GuideText.transform.parent.gameObject;
+            guideObject.SetActive(statusInfo.status == TEquipedStatus.esReady);
             BtnOperate.interactable = (statusInfo.status == TEquipedStatus.esReady || statusInfo.status == TEquipedStatus.esDead);
-            int integer = (statusInfo.status != TEquipedStatus.esDead && statusInfo.status != TEquipedStatus.esLauched) ? 1 : 2;
-            StateAnimator.SetInteger("InfoState", integer);
+            StateAnimator.SetInteger(csInfoState, (statusInfo.status != TEquipedStatus.esDead && statusInfo.status != TEquipedStatus.esLauched) ? 1 : 2);
             updateUpgradeInfo(statusInfo);
             TextProgress.text = StoreMessages.formatPropProgress(statusInfo.duiJu, statusInfo.duiJuLimit);
             updateCoolDownTime(statusInfo);
             PropStatusUpdateAction(statusInfo);
-            if (!flag)
+            if (!statusChanged)
             {
                 return;
             }
