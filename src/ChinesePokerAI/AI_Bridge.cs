@@ -227,39 +227,39 @@ namespace ChinesePokerAI
             {
                 return false;
             }
-            int num = 0;
+            int selectedCount = 0;
             for (int i = 0; i < this.m_coding.Length; i++)
             {
                 if (this.m_coding[i] != 0)
                 {
-                    this.m_index[num] = i;
-                    num++;
+                    this.m_index[selectedCount] = i;
+                    selectedCount++;
                 }
             }
-            int num2 = -1;
-            int num3 = 0;
+            int pivot = -1;
+            int onesBeforePivot = 0;
             for (int j = 0; j < this.m_coding.Length - 1; j++)
             {
                 if (this.m_coding[j] != 0 && this.m_coding[j + 1] == 0)
                 {
-                    num2 = j;
+                    pivot = j;
                     break;
                 }
                 if (this.m_coding[j] != 0)
                 {
-                    num3++;
+                    onesBeforePivot++;
                 }
             }
-            this.m_isEnd = (num2 < 0);
+            this.m_isEnd = (pivot < 0);
             if (!this.m_isEnd)
             {
-                this.m_coding[num2] = 0;
-                this.m_coding[num2 + 1] = 1;
-                for (int k = 0; k < num3; k++)
+                this.m_coding[pivot] = 0;
+                this.m_coding[pivot + 1] = 1;
+                for (int k = 0; k < onesBeforePivot; k++)
                 {
                     this.m_coding[k] = 1;
                 }
-                for (int l = num3; l < num2; l++)
+                for (int l = onesBeforePivot; l < pivot; l++)
                 {
                     this.m_coding[l] = 0;
                 }

@@ -15,9 +15,8 @@ namespace GameBase {
 
     protected void didReceiveLogonMsg(List<string> strList, long receivedTimeTicks) {
       m_Timer.clear();
-      var r = strList[1];
-      var rl = r.ToLower();
-      switch (rl) {
+      var logonResult = strList[1].ToLower();
+      switch (logonResult) {
         case "success":
           m_CommDataBase.m_ChatInterval_Ms = int.Parse(strList[3]);
           m_CommDataBase.m_MaxChatCount = int.Parse(strList[4]);

@@ -157,8 +157,8 @@ namespace GameModel
                 UnityEngine.GameObject goldIngots = ((UnityEngine.GameObject)Instantiate(goldIngotsPrefab));
                 goldIngots.transform.SetParent(goldIngostsTarget[(int)seatType], false);
                 goldIngots.transform.localPosition = GetRandomLocalPosition();
-                GoldIngots component = goldIngots.GetComponent<GoldIngots>();
-                component.UpdatePoint(point);
+                GoldIngots ingots = goldIngots.GetComponent<GoldIngots>();
+                ingots.UpdatePoint(point);
             }
         }
 

@@ -40,9 +40,9 @@ namespace Components.Generic
         {
             if (g_SoundMsg == null)
             {
-                GameObject gameObject = (GameObject)Resources.Load(GlobalAudioSourcesName);
+                GameObject prefab = (GameObject)Resources.Load(GlobalAudioSourcesName);
 
-                GameObject obj = (GameObject)GameObject.Instantiate(gameObject, Vector3.zero, Quaternion.identity);
+                GameObject obj = (GameObject)GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity);
                 GameObject.DontDestroyOnLoad(obj);
                 g_SoundMsg = obj.GetComponent<GlobalAudioSources>();
             }

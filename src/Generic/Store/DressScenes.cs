@@ -90,11 +90,11 @@ namespace Generic.Store
             if (DressUI.SelectedShowIndex < 0)
                 return string.Empty;
 
-            string[] csClothSubTypes_ = clothSubTypes(m_ReferencePlayerInfo.m_Sex);
-            if (DressUI.SelectedShowIndex < csClothSubTypes_.Length)
+            string[] subTypes = clothSubTypes(m_ReferencePlayerInfo.m_Sex);
+            if (DressUI.SelectedShowIndex < subTypes.Length)
                 return "cloth";
 
-            int backgroundIndex = DressUI.SelectedShowIndex - csClothSubTypes_.Length;
+            int backgroundIndex = DressUI.SelectedShowIndex - subTypes.Length;
             string styleCategory = string.Empty;
             switch (backgroundIndex)
             {
