@@ -68,7 +68,7 @@ namespace GameBase
 
         public override TCharacterBase deepCopy()
         {
-            return (TCharacterBase)this;
+            return this;
         }
 
         public virtual void correctInfo()
@@ -81,11 +81,11 @@ namespace GameBase
 
             if (upgrade)
             {
-                m_Grade = (TGrade)m_UpgradeInfo;
+                m_Grade = m_UpgradeInfo;
             }
             else if (m_UpgradeInfo.grade == m_Grade.grade && m_UpgradeInfo.curExp > m_Grade.curExp)
             {
-                m_Grade = (TGrade)m_UpgradeInfo;
+                m_Grade = m_UpgradeInfo;
             }
 
             m_RemainOperationTime = TOnlineGameInfos.instance().msTimeBankSpan;
