@@ -19,13 +19,13 @@ namespace GameBase
 		public int serverPort ;
 		public int serverType ;
 
-		public byte[] userNameBytes = new byte[64];
-		public byte[] passwordBytes = new byte[64];
-		public byte[] fileNameBytes = new byte[ 64 ];
-		public byte[] serverNameBytes = new byte[ 64 ];
-		public byte[] serverIpBytes  = new byte[ 64 ];
+		public byte[] userNameBytes = new byte[Item_Size];
+		public byte[] passwordBytes = new byte[Item_Size];
+		public byte[] fileNameBytes = new byte[ Item_Size ];
+		public byte[] serverNameBytes = new byte[ Item_Size ];
+		public byte[] serverIpBytes  = new byte[ Item_Size ];
 		public int serverIndex = -1 ;
-		public byte[] reservedBytes = new byte[ 512 ];
+		public byte[] reservedBytes = new byte[ Reserved_Size ];
 
 		public string userName
 		{

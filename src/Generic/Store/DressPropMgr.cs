@@ -103,7 +103,7 @@ namespace Generic.Store
 		{
 			get
 			{
-				return "没有任何附加效果。";
+				return StoreMessages.csPropDefaultDesc;
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace Generic.Store
 					string dataTag = baseProp.dataTag;
 					if (dataTag != null)
 					{
-						if (dataTag == "wuxing-sell")
+						if (dataTag == csPropSellType)
 						{
 							TProp<TSellAttribute> sellProp = default(TProp<TSellAttribute>);
 							sellProp.id = baseProp.id;
@@ -413,7 +413,7 @@ namespace Generic.Store
 							sellProps.Add(sellProp);
 							continue;
 						}
-						if (dataTag == "wuxing-own")
+						if (dataTag == csPropOwnType)
 						{
 							TProp<TOwnAttribute> ownProp = default(TProp<TOwnAttribute>);
 							ownProp.id = baseProp.id;
