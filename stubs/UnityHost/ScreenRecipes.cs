@@ -1,4 +1,4 @@
-// The host example standing in for Unity's player: the screens of J21-J24 and J26's table harness, which no script of src/
+// The host example standing in for Unity's player: the NPC, map, notice and editor-tool screens and the keyboard table harness, which no script of src/
 // starts. `add <Type>` gives the prefabs they load the objects and Inspector data a prefab file holds (the NPC's Idle and
 // Speak clips, the review box, the clearance NPC's reward timings and reward prefab, the island map's islands and camera,
 // the room prefabs' RoomConfig, the tool scene characters' clips), then does what the missing caller would: plays Subtitles
@@ -28,7 +28,7 @@ namespace UnityHost
         /// <summary>The message the NPC screens play: two text parts with a 2 s pause between them.</summary>
         public const string Subtitles = "欢迎来到碰胡子！[interval=2]点一下屏幕可以跳过。";
 
-        /// <summary>SceneTable.Place: the screen for a type of J21-J24 or Test (null: refused, the log says why); known is false for any other type.</summary>
+        /// <summary>SceneTable.Place: the screen for one of those types or Test (null: refused, the log says why); known is false for any other type.</summary>
         public static GameObject Place(Type type, out bool known)
         {
             known = true;
@@ -55,7 +55,7 @@ namespace UnityHost
             UnityRuntime.Log("UnityHost: " + line);
         }
 
-        // ---------------------------------------------------------------- NPC (J21)
+        // ---------------------------------------------------------------- NPC
 
         static bool s_Npcs;
 
@@ -143,7 +143,7 @@ namespace UnityHost
             return ClearanceNpcAnimation.CreateInstance(info, (go, done) => Log("the clearance NPC has finished (" + done.sceneId + ")"));
         }
 
-        // ---------------------------------------------------------------- animation-type editor (J24)
+        // ---------------------------------------------------------------- animation-type editor
 
         /// <summary>The tool scene's characters hold a clip of every category the editor lists (LandlordAvatarsCfgs.AvatarAnimations).</summary>
         static GameObject AnimationTool()
@@ -162,7 +162,7 @@ namespace UnityHost
             return go;
         }
 
-        // ---------------------------------------------------------------- keyboard table harness (J26)
+        // ---------------------------------------------------------------- keyboard table harness
 
         /// <summary>Test sits on the room's table object: here the one holding RoomPlayerManager (its HandCardManager in a
         /// child), with the room's RoomBalanceManager in its Inspector field.</summary>
@@ -205,7 +205,7 @@ namespace UnityHost
             }
         }
 
-        // ---------------------------------------------------------------- island map, scenery (J22)
+        // ---------------------------------------------------------------- island map, scenery
 
         static bool s_Map;
 
@@ -273,7 +273,7 @@ namespace UnityHost
             return go;
         }
 
-        // ---------------------------------------------------------------- notices, Consign, CPA (J23)
+        // ---------------------------------------------------------------- notices, Consign, CPA
 
         static GameObject ConsignBox()
         {

@@ -66,7 +66,7 @@ public class StoreTests
     }
 }
 
-/// <summary>The store rules the dress store's mended slips rest on.</summary>
+/// <summary>The store rules that the dress store's listing rests on: expiry text, owned dresses, bought props.</summary>
 public class StoreRulesTests
 {
     [Fact]
