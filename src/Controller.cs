@@ -92,7 +92,7 @@ public class Controller : MonoBehaviour, Chest.IMainGameInfo, ICreateAvatarListe
     // Update is called once per frame
     void Update()
     {
-        long time = (long)(Time.deltaTime * 1000);
+        long time = (long)(Time.deltaTime * TTimeConst.csMsPerSec);
 
         if (m_EntranceController != null)
         {

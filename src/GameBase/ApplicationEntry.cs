@@ -113,7 +113,7 @@ namespace GameBase
 
 			if( !string.IsNullOrEmpty( m_FileMappingId ) )
 			{
-				int curValue = System.Environment.TickCount / 1000;
+				int curValue = System.Environment.TickCount / TTimeConst.csMsPerSec;
 				int enumCounter = 0;
 				while( ( enumCounter < Enum_Data_Count ) && (curValue >= 0 ) )
 				{
@@ -213,7 +213,7 @@ namespace GameBase
 		public static bool startApplication( string fullFileName, string userName, string password, out string validFileName )
 		{
 			string mappingName = getRandomMappingFileName();
-			validFileName = mappingName + ( System.Environment.TickCount / 1000 ).ToString();
+			validFileName = mappingName + ( System.Environment.TickCount / TTimeConst.csMsPerSec ).ToString();
 
 			byte[] mapBytes = TSharedMemoryData.getSharedMemoryBytes( userName, password , validFileName );
 

@@ -205,7 +205,7 @@ namespace GameModel {
             if (leftTimes <= 0) return;
 
             m_LastSelectAction = action;
-            m_OperationBar.ShowOperation(leftTimes / 1000, action.CanEat, action.CanButt, action.CanWin, action.CanCancel);
+            m_OperationBar.ShowOperation(leftTimes / TTimeConst.csMsPerSec, action.CanEat, action.CanButt, action.CanWin, action.CanCancel);
         }
 
         void IGameModelScene.DidReceivedKanCard(TKanCard data) {
@@ -246,7 +246,7 @@ namespace GameModel {
                     float leftTimes =
                         item.CountDown - SysImport.ticksRoundToMilliseconds(DateTime.Now.Ticks - receiveTimeTicks);
                     if (leftTimes > 0) {
-                        m_RoomPlayerMgr.PlayerCountDown(SeatIndexToSeatType(item.SeatIndex), leftTimes / 1000);
+                        m_RoomPlayerMgr.PlayerCountDown(SeatIndexToSeatType(item.SeatIndex), leftTimes / TTimeConst.csMsPerSec);
                         showEnd = false;
                     }
                     break;
