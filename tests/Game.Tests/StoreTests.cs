@@ -86,6 +86,20 @@ public class StoreRulesTests
     }
 
     [Fact]
+    public void WornDress_KeepsTheRemainingTimeTheServerSent()
+    {
+        var worn = new GameBase.TAvatarItem { type = "hair", remainTime = -1 };   // permanent, as <sh_Avatar_Item> gives it
+        GameBase.TAvatarDefinitions.parseCombineAvatarKey("maleGeneric/hair_4/mat1", ref worn);
+        var avatar = new GameBase.TAvatarType();
+        avatar.setAvatarItemByCategory("hair", worn);
+        var props = new Generic.Store.TDressPropMgr();
+        props.UpdateDressInfo(GameBase.TSex.sxMale, avatar);
+        var prop = props.GetPropById("maleGeneric/hair_4/mat1");
+        Assert.Equal(Generic.Store.TOwnStatus.psEquipped, prop.status);
+        Assert.Equal(-1, prop.life);
+    }
+
+    [Fact]
     public void BoughtProp_TakesTheDressPlaceOnItsTab()
     {
         const string res = "maleGeneric/cloth_6/mat2";   // 服装2, short_sleeve

@@ -465,6 +465,8 @@ namespace Generic.Store
 							dressAttr.m_item = referenceAvatars[i];
 							dressAttr.m_extraInfo = DressExtraConfigs.instance().getInfo(referenceAvatars[i]);
 							bool isEquipped = equippedItem.combineId.strIsEqualIgnoreCase(dressAttr.m_item.combineId);
+							if (isEquipped)
+								dressAttr.m_item.remainTime = equippedItem.remainTime;
 							TDressProp dressProp = new TDressProp();
 							dressProp.status = (isEquipped ? TOwnStatus.psEquipped : TOwnStatus.psUnkown);
 							dressProp.setDressInfo(dressAttr);
